@@ -1,0 +1,4 @@
+namespace Lordetro.Em2s.Application.Web.API.Monitoring.Acquisition.Dtos;
+
+/// <inheritdoc />
+public record AcquisitionTypeExportFilterItemDto : AcquisitionExportFilterItemDto<string>;

@@ -1,0 +1,41 @@
+using Microsoft.AspNetCore.SignalR;
+using System.Collections.Concurrent;
+using System.Security.Claims;
+
+namespace Lordetro.Em2s.Application.Web.API.Tasks;
+
+/// <summary>
+/// Represents a signalR hub used for tasks management.
+/// </summary>
+internal sealed class TaskHub : Hub<ITaskHubClient>
+{
+    /// <summary>
+    /// Static so that the gateway, which has no hub instance, can read it; keyed by identity name,
+    /// one entry per user.
+    /// </summary>
+    private static readonly ConcurrentDictionary<string, ClaimsPrincipal> ConnectedUsersValue = new();
+
+    /// <summary>
+    /// Gets the collection of connected users.
+    /// </summary>
+    /// <returns>Gets a collection of connected users.</returns>
+    public static IReadOnlyCollection<ClaimsPrincipal> GetConnectedUsers() => ConnectedUsersValue.Values.ToArray();
+
+    /// <inheritdoc />
+    public override Task OnConnectedAsync()
+    {
+        // Connections without a name are not tracked and so never get events; a second connection
+        // by the same user replaces the stored principal.
+        if (!string.IsNullOrWhiteSpace(Context.User?.Identity?.Name))
+            ConnectedUsersValue[Context.User!.Identity!.Name!] = Context.User;
+        return base.OnConnectedAsync();
+    }
+
+    /// <inheritdoc />
+    public override Task OnDisconnectedAsync(Exception exception)
+    {
+        if (!string.IsNullOrWhiteSpace(Context.User?.Identity?.Name))
+            ConnectedUsersValue.TryRemove(Context.User!.Identity!.Name!, out _);
+        return base.OnDisconnectedAsync(exception);
+    }
+}

@@ -1,0 +1,82 @@
+using Lordetro.Em2s.Application.Audit;
+using Lordetro.Em2s.Application.TimeSeries;
+using Lordetro.Em2s.Application.Web.API.Abstractions.TimeSeries;
+using Lordetro.Em2s.Application.Web.API.Audit;
+using Lordetro.Em2s.Application.Web.API.TimeSeries;
+using FendaVia.Em2s.TimeSeries;
+
+namespace Lordetro.Em2s.Application.Web.API.TimeSeries;
+
+/// <summary>
+/// Decorates another IDataEditService: reads pass straight through, saves are followed by audit log
+/// entries for the current user.
+/// </summary>
+internal class DataEditServiceAuditlogDecorator : IDataEditService
+{
+    private readonly IDataEditService dataEditServiceImplementation;
+    private readonly IAuditLogService auditLogService;
+
+    public DataEditServiceAuditlogDecorator(IDataEditService dataEditServiceImplementation, IAuditLogService auditLogService)
+    {
+        this.dataEditServiceImplementation = dataEditServiceImplementation;
+        this.auditLogService = auditLogService;
+    }
+
+    public async Task<DataEditDataSamples<double>[]> GetScalarDataSamplesAsync(DataQuery<DataSourceIntervalQuery, ScalarDataSource> query)
+    {
+        return await dataEditServiceImplementation.GetScalarDataSamplesAsync(query);
+    }
+
+    public async Task<IReadOnlyList<SavedDataSample<double>>> SaveScalarDataSamplesAsync(DateTime startTime, DateTime endTime, DataEditDataSamples<double?>[] data)
+    {
+        // The save runs first, so if it throws, nothing is logged; if logging throws after a
+        // successful save, the caller gets the exception despite the data being stored.
+        var result = await dataEditServiceImplementation.SaveScalarDataSamplesAsync(startTime, endTime, data);
+        await LogActions(startTime, endTime, data);
+        return result;
+    }
+
+    private async Task LogActions(DateTime startTime, DateTime endTime, DataEditDataSamples<double?>[] data)
+    {
+        var manualSaveTimeSerieGuids = new List<Guid>();
+        var validatedTimeSeriesGuids = new List<Guid>();
+        int manualEnterSampleCount = 0;
+        int validatedDataSampleCount = 0;
+        foreach (var sample in data)
+        {
+            // A series counts as manually entered when any of its samples is flagged as user
+            // input.
+            var manualSamplesCount = sample.Data.Count(x => x.IsUserInput);
+            if (manualSamplesCount > 0)
+            {
+                // The same series may be added twice if it appears in several entries, so the
+                // series count in the log can exceed the distinct ids listed.
+                manualSaveTimeSerieGuids.Add(sample.DataSource.TimeSeriesId);
+                manualEnterSampleCount += manualSamplesCount;
+            }
+
+            var validatedSamples = sample.Data.Count(x => x.ValidityStatus == DataSampleValidityStatus.Validated || x.ValidityStatus == DataSampleValidityStatus.ValidPresumed || x.ValidityStatus == DataSampleValidityStatus.ValidConfirmed);
+            if (validatedSamples > 0)
+            {
+                // Only the first entry per series contributes its count; later entries for the
+                // same series add no validated samples.
+                if (!validatedTimeSeriesGuids.Contains(sample.DataSource.TimeSeriesId))
+                {
+                    validatedTimeSeriesGuids.Add(sample.DataSource.TimeSeriesId);
+                    validatedDataSampleCount += validatedSamples;
+                }
+            }
+        }
+
+        // At most two log entries per save, and none when no sample is user input or validated.
+        if (manualSaveTimeSerieGuids.Any())
+        {
+            await auditLogService.LogForCurrentUserAsync(TimeSeriesAuditLogDefinitions.ManualDataSampleEntered, manualEnterSampleCount, manualSaveTimeSerieGuids.Count, startTime, endTime, string.Join(", ", manualSaveTimeSerieGuids.Distinct()));
+        }
+
+        if (validatedTimeSeriesGuids.Any())
+        {
+            await auditLogService.LogForCurrentUserAsync(TimeSeriesAuditLogDefinitions.DataValidationAction, validatedDataSampleCount, validatedTimeSeriesGuids.Count, startTime, endTime, $"{string.Join(", ", validatedTimeSeriesGuids)}");
+        }
+    }
+}
