@@ -12,7 +12,7 @@ public static class PathHelper
     /// </summary>
     /// <param name="name">The description from wich construct a valid file name.</param>
     /// <returns>A valid file name.</returns>
-    public static string GetValidStringForFileName(string name)
+    public static string GetValidStringForFileName(this string name)
     {
         // Each character the platform deems invalid in a file name becomes '_'; for example, "a/b"
         // becomes "a_b" on Linux, and on Windows ':' is replaced as well. A null name throws.

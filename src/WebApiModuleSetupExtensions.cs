@@ -29,6 +29,7 @@ internal static class WebApiModuleSetupExtensions
         context.Services.AddTransient<DefaultHierarchyNodeTranslator>();
 
         context.Services.AddTransient<HierarchyNodeFiltersFactory>();
+        context.Services.TryAddSingleton<IHierarchyViewFactory, NamedHierarchyViewFactory>();
         // The filters are registered as a versioned service, apart from the factory that builds
         // them.
         context.Services.AddVersioned<VersionedHierarchyNodeFilters>();
@@ -38,7 +39,7 @@ internal static class WebApiModuleSetupExtensions
             .RegisterHierarchyNodeTranslator<WorkspaceEntityHierarchyNode, WorkspaceEntityHierarchyNodeTranslator>(DefaultHierarchyDefinitions.WorkspaceHierarchy)
             .RegisterHierarchyNodeFilter<Dat.DataAdministrationWorkspaceHierarchyNodeFilter>(DefaultHierarchyDefinitions.WorkspaceHierarchy)
             .RegisterHierarchyNodeFilter<TimeSeries.WorkspaceTimeSeriesNodePermissionEnricher>(DefaultHierarchyDefinitions.WorkspaceHierarchy)
-            .RegisterHierarchyNodeFilter<Dat.StatelessWorkspaceHierarchyNodeFilter>(DefaultHierarchyDefinitions.WorkspaceHierarchy)
+            .RegisterHierarchyNodeFilter<StatelessWorkspaceHierarchyNodeFilter>(DefaultHierarchyDefinitions.WorkspaceHierarchy)
             .RegisterHierarchyNodeFilter<NavigationNodePermissionEnricher>(DefaultHierarchyDefinitions.NavigationHierarchy)
             .RegisterHierarchyNodeFilter<UserManagementNodePermissionEnricher>(DefaultHierarchyDefinitions.UserManagementHierarchy));
 

@@ -41,6 +41,7 @@ internal static class DashboardServiceCollectionExtensions
         context.Services.AddScoped<DefaultDashboardReadOnlyHandler>();
         context.Services.AddScoped<IDashboardReadOnlyEvaluator, DashboardReadOnlyEvaluator>();
 
+        context.Services.AddSingleton<IDashboardRepository, InMemoryDashboardRepository>();
         context.Services.AddScoped<IDashboardService, DashboardService>();
         // Decorate requires an IDashboardService registration to exist already, so this line must
         // stay after the AddScoped above it. The logger decorator then wraps DashboardService for

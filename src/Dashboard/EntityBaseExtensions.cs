@@ -5,11 +5,11 @@ using Lordetro.Em2s.Application.Dashboard.Generator.Template;
 using Lordetro.Em2s.Application.Dashboard.Generator.Template.Resolvers;
 using Lordetro.Em2s.Application.Entities;
 using Lordetro.Em2s.Application.Hierarchy;
-using RallavikSystems.Em2s;
-using RallavikSystems.Em2s.Core;
-using RallavikSystems.Em2s.Execution;
-using RallavikSystems.Em2s.Hierarchies;
-using RallavikSystems.Em2s.TimeSeries;
+using FendaVia.Em2s;
+using FendaVia.Em2s.Core;
+using FendaVia.Em2s.Execution;
+using FendaVia.Em2s.Hierarchies;
+using FendaVia.Em2s.TimeSeries;
 
 namespace Lordetro.Em2s.Application.Web.API.Dashboard;
 

@@ -1,9 +1,9 @@
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
-using RallavikSystems.Em2s;
-using RallavikSystems.Em2s.Collections;
-using RallavikSystems.Em2s.Execution;
-using RallavikSystems.Em2s.TimeSeries;
+using FendaVia.Em2s;
+using FendaVia.Em2s.Collections;
+using FendaVia.Em2s.Execution;
+using FendaVia.Em2s.TimeSeries;
 using Lordetro.Em2s.Application.Dat;
 using Lordetro.Em2s.Application.TimeSeries;
 using Lordetro.Em2s.Bus;

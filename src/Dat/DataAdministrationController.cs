@@ -1,5 +1,5 @@
 using Microsoft.AspNetCore.Mvc;
-using RallavikSystems.Em2s.Runtime;
+using FendaVia.Em2s.Runtime;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -1,4 +1,4 @@
-using RallavikSystems.Em2s.Runtime;
+using FendaVia.Em2s.Runtime;
 using Lordetro.Em2s.Application.Authorization;
 using Lordetro.Em2s.Application.Hierarchy;
 using Lordetro.Em2s.Application.Web.API.Hierarchy;
@@ -29,14 +29,14 @@ namespace Lordetro.Em2s.Application.Web.API.Dat
             }
 
             // The enrich hook is synchronous, so the async rights check is blocked on.
-            RallavikSystems.Em2s.AsyncHelper.RunSynchronously(async () =>
+            FendaVia.Em2s.AsyncHelper.RunSynchronously(async () =>
             {
                 if (await this.authorizationChecker.CanAccessDataAdministrationToolAsync(node.Id))
                 {
                     bool withDataSource = false;
                     bool withCalculationMethod = false;
 
-                    if (node.Entity is RallavikSystems.Em2s.TimeSeries.ScalarTimeSeries scalarTimeSeries)
+                    if (node.Entity is FendaVia.Em2s.TimeSeries.ScalarTimeSeries scalarTimeSeries)
                     {
                         // A source takes precedence: a series with both a source and a compute
                         // method is tagged only as having a data source.

@@ -1,6 +1,6 @@
-using RallavikSystems.Em2s;
-using RallavikSystems.Em2s.Execution;
-using RallavikSystems.Em2s.TimeSeries;
+using FendaVia.Em2s;
+using FendaVia.Em2s.Execution;
+using FendaVia.Em2s.TimeSeries;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -99,6 +99,31 @@ public record BasicEntityCommentDto
     /// Gets or sets ResolvedBy.
     /// </summary>
     public string? ResolvedBy { get; init; }
+
+    /// <summary>
+    /// Gets or sets the comment title.
+    /// </summary>
+    public string? Title { get; init; }
+
+    /// <summary>
+    /// Gets or sets the comment text.
+    /// </summary>
+    public string? Content { get; init; }
+
+    /// <summary>
+    /// Gets or sets the id of the entity that has the comment.
+    /// </summary>
+    public Guid EntityId { get; init; }
+
+    /// <summary>
+    /// Gets or sets when the comment starts.
+    /// </summary>
+    public DateTime? StartTime { get; init; }
+
+    /// <summary>
+    /// Gets or sets when the comment ends.
+    /// </summary>
+    public DateTime? EndTime { get; init; }
 }
 
 /// <summary>

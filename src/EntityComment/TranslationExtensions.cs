@@ -28,7 +28,7 @@ public static class TranslationExtensions
             EndIndex = criteria.EndIndex,
             SortCriteria = criteria.SortCriteria.FromDto(),
             CommentIds = criteria.CommentIds,
-            HierarchyName = criteria.HierarchyName ?? Hierarchy.DefaultHierarchyDefinitions.NavigationHierarchy
+            HierarchyName = criteria.HierarchyName ?? Lordetro.Em2s.Application.Hierarchy.DefaultHierarchyDefinitions.NavigationHierarchy
         };
     }
 
@@ -48,7 +48,7 @@ public static class TranslationExtensions
             SortCriteria = criteria.SortCriteria.FromDto(),
             CommentIds = criteria.CommentIds,
             Format = criteria.Format,
-            HierarchyName = criteria.HierarchyName ?? Hierarchy.DefaultHierarchyDefinitions.NavigationHierarchy
+            HierarchyName = criteria.HierarchyName ?? Lordetro.Em2s.Application.Hierarchy.DefaultHierarchyDefinitions.NavigationHierarchy
         };
     }
 

@@ -1,5 +1,5 @@
-using RallavikSystems.Em2s;
-using RallavikSystems.Em2s.Hierarchies;
+using FendaVia.Em2s;
+using FendaVia.Em2s.Hierarchies;
 using Lordetro.Em2s.Application.Hierarchy;
 using Lordetro.Em2s.Application.TimeSeries;
 using Lordetro.Em2s.Application.Web.API.Abstractions.Hierarchy;

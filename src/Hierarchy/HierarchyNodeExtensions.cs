@@ -1,6 +1,6 @@
-using RallavikSystems.Em2s;
-using RallavikSystems.Em2s.Hierarchies;
-using RallavikSystems.Em2s.TimeSeries;
+using FendaVia.Em2s;
+using FendaVia.Em2s.Hierarchies;
+using FendaVia.Em2s.TimeSeries;
 using Lordetro.Em2s.Application.TimeSeries;
 
 namespace Lordetro.Em2s.Application.Web.API.Hierarchy

@@ -1,4 +1,4 @@
-using RallavikSystems.Em2s.Hierarchies;
+using FendaVia.Em2s.Hierarchies;
 using Lordetro.Em2s.Application.Hierarchy;
 using Lordetro.Em2s.Application.Web.API.Abstractions.Hierarchy;
 using Lordetro.Em2s.Configuration.Services;

@@ -8,7 +8,6 @@ using FendaVia.Em2s;
 using FendaVia.Em2s.Hierarchies;
 using FendaVia.Em2s.Metadata;
 using FendaVia.Em2s.TimeSeries;
-using IHierarchySearchService = Lordetro.Em2s.Application.Web.API.Abstractions.Hierarchy.IHierarchySearchService;
 
 namespace Lordetro.Em2s.Application.Web.API.Hierarchy;
 

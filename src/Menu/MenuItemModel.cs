@@ -1,5 +1,5 @@
 using System.Globalization;
-using RallavikSystems.Em2s;
+using FendaVia.Em2s;
 using Lordetro.Em2s.Application.Authorization;
 using Lordetro.Em2s.Application.Web.API.Abstractions.Menu;
 

@@ -12,6 +12,8 @@ internal static class MessageAreaServiceCollectionExtensions
     internal static RuntimeInitializationContext AddMessageAreaManagement(this RuntimeInitializationContext context)
     {
         // Transient: a new service is built for each resolution.
+        context.Services.AddSingleton<IMessageAreaManagementRepository, InMemoryMessageAreaManagementRepository>();
+        context.Services.AddSingleton<IMessageAreaNotificationPublisher, BusMessageAreaNotificationPublisher>();
         context.Services.AddTransient<IMessageAreaManagementService, MessageAreaManagementService>();
         return context;
     }

@@ -1,6 +1,6 @@
 using System.Collections;
-using RallavikSystems.Em2s;
-using RallavikSystems.Em2s.Execution;
+using FendaVia.Em2s;
+using FendaVia.Em2s.Execution;
 
 namespace Lordetro.Em2s.Application.Web.API.Tasks;
 

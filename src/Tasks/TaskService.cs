@@ -1,5 +1,5 @@
-using RallavikSystems.Em2s;
-using RallavikSystems.Em2s.Execution;
+using FendaVia.Em2s;
+using FendaVia.Em2s.Execution;
 using Lordetro.Em2s.Application.Authorization;
 
 namespace Lordetro.Em2s.Application.Web.API.Tasks;

@@ -1,5 +1,5 @@
 using Lordetro.Em2s.Bus;
-using RallavikSystems.Em2s.Execution;
+using FendaVia.Em2s.Execution;
 
 namespace Lordetro.Em2s.Application.Web.API.Tasks;
 

@@ -1,9 +1,9 @@
 using System.Diagnostics.CodeAnalysis;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
-using RallavikSystems.Em2s;
-using RallavikSystems.Em2s.Execution;
-using RallavikSystems.Em2s.Runtime;
+using FendaVia.Em2s;
+using FendaVia.Em2s.Execution;
+using FendaVia.Em2s.Runtime;
 
 namespace Lordetro.Em2s.Application.Web.API.Tasks;
 

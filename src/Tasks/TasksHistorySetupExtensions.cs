@@ -22,6 +22,7 @@ namespace Lordetro.Em2s.Application.Web.API.Tasks
         /// <returns>The initialization context.</returns>
         public static RuntimeInitializationContext RegisterTasksHistory(this RuntimeInitializationContext context)
         {
+            context.Services.AddSingleton<ITasksHistoryRepository, InMemoryTasksHistoryRepository>();
             context.Services.AddTransient<ITaskService, TaskService>();
             context.Services
                 .Configure<TasksHistoryOptions>(

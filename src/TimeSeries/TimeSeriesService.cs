@@ -440,7 +440,7 @@ namespace Lordetro.Em2s.Application.Web.API.TimeSeries
                 // at most one sample.
                 if (simplified.Count >= 1 && simplified[0].Time <= d.FormatedData.Time)
                 {
-                    d.WithComment(DisplayDataSampleComments.From(simplified[0].Comment));
+                    d.WithComment(DisplayDataSampleComments.From(simplified[0].Message));
                     simplified.RemoveAt(0);
                 }
             }
@@ -479,7 +479,7 @@ namespace Lordetro.Em2s.Application.Web.API.TimeSeries
                 // above, so a comment does not change it.
                 if (simplified.Count >= 1 && simplified[0].Time <= result.Data.FormatedData.Time)
                 {
-                    result.Data.WithComment(DisplayDataSampleComments.From(simplified[0].Comment));
+                    result.Data.WithComment(DisplayDataSampleComments.From(simplified[0].Message));
                     simplified.RemoveAt(0);
                 }
             }

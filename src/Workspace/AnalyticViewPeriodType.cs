@@ -11,6 +11,6 @@ public enum AnalyticViewPeriodType
     /// </summary>
     Static,
     Relative,
-    DetailedStatic = 10,
-    DetailedRelative = 11
+    DetailedObserved = 10,
+    DetailedForecast = 11
 }

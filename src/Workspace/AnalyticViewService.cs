@@ -1,3 +1,5 @@
+using FendaVia.Em2s;
+
 namespace Lordetro.Em2s.Application.Web.API.Workspace
 {
     /// <summary>

@@ -1,4 +1,4 @@
-using RallavikSystems.Em2s;
+using FendaVia.Em2s;
 using Lordetro.Em2s.Application.Authorization;
 using Lordetro.Em2s.Application.Web.API.Abstractions.Menu;
 

@@ -1,7 +1,7 @@
 using static Lordetro.Em2s.Application.Web.API.TimeSeries.Quantity.QuantityTranslationExtensions;
-using Entities = FendaVia.Em2s;
 
 namespace Lordetro.Em2s.Application.Web.API.TimeSeries.Quantity;
+using Entities = FendaVia.Em2s;
 
 /// <summary>
 /// Defines extensions methods for <see cref="Entities.Quantity"/> instances.

@@ -11,6 +11,7 @@ namespace Microsoft.Extensions.DependencyInjection
             // The cache is a singleton so that it outlives the transient services that share it.
             return services
                 .AddSingleton<UserSettingsServiceCache>()
+                .AddSingleton<Lordetro.Em2s.Application.Web.API.Settings.IUserSettingsRepository, Lordetro.Em2s.Application.Web.API.Settings.InMemoryUserSettingsRepository>()
                 .AddTransient<IUserSettingsService, UserSettingsService>();
         }
     }

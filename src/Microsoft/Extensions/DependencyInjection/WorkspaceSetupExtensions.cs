@@ -10,6 +10,7 @@ namespace Microsoft.Extensions.DependencyInjection
         {
             // Scoped, so each request gets its own instances.
             return services
+                .AddSingleton<IAnalyticViewRepository, InMemoryAnalyticViewRepository>()
                 .AddScoped<IAnalyticViewService, AnalyticViewService>()
                 .AddScoped<IHierarchySearchService, HierarchySearchService>();
         }

@@ -1,4 +1,4 @@
-using RallavikSystems.Em2s;
+using FendaVia.Em2s;
 using System.Text.RegularExpressions;
 using Lordetro.Em2s.Application.Dashboard.Generator.Template;
 using Lordetro.Em2s.Application.Entities.Templating;

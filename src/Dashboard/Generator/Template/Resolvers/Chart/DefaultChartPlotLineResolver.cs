@@ -1,5 +1,5 @@
-using RallavikSystems.Em2s;
-using RallavikSystems.Em2s.TimeSeries;
+using FendaVia.Em2s;
+using FendaVia.Em2s.TimeSeries;
 using Lordetro.Em2s.Application.Dashboard.Generator.Template;
 using Lordetro.Em2s.Application.Dashboard.Generator.Template.Widgets.Chart;
 using Lordetro.Em2s.Application.Dashboard.Generator.Template.Widgets;

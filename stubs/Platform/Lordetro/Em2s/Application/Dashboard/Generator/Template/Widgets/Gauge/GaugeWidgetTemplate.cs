@@ -1,0 +1,11 @@
+// Stand-in for the missing platform: the gauge widget template.
+namespace Lordetro.Em2s.Application.Dashboard.Generator.Template.Widgets.Gauge;
+
+public class GaugeWidgetTemplate : WidgetTemplateBase
+{
+    public double Min { get; set; }
+
+    public double Max { get; set; } = 100;
+
+    public DataSourceReferenceTemplate DataSource { get; set; }
+}
