@@ -47,6 +47,7 @@ public static class PlatformServiceCollectionExtensions
         services.AddSingleton<IAuthorizationChecker, AuthorizationChecker>();
 
         services.AddTimeSeriesStandIn();
+        services.AddComputeStandIn();
         services.AddSchedulerStandIn();
         services.AddAuditStandIn();
         services.AddEntityCommentStandIn();

@@ -1,9 +1,7 @@
 // Stand-in for the missing platform: the time-series store's services (data container, comments, units, properties, compute engine).
-using FendaVia.Em2s.Execution;
 using FendaVia.Em2s.TimeSeries;
 using Lordetro.Em2s.Configuration.Services;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Logging;
 
 namespace FendaVia.Em2s.Hosting;
 
@@ -14,35 +12,71 @@ public class TimeSeriesDataContainerManager : ITimeSeriesDataContainerManager
     public Task<TimeSeriesDataContainer> GetDefaultAsync() => Task.FromResult(DefaultContainer);
 }
 
+/// <summary>Comments per series and sample time, each with its own id; the seed data's comments are there at start.</summary>
 public class DataSamplesCommentManager : IDataSamplesCommentManager
 {
-    public Task<DataSamplesComments> FindAsync(TimeSeriesDataContainer container, TimeSeriesBase<double> timeSeries, DataSamplesCommentCriteria criteria) => throw new NotImplementedException();
+    private readonly object sync = new();
+    private readonly List<(Guid TimeSeriesId, DateTime Time, DataSamplesComment Comment)> comments = [];
+    private int lastId;
 
-    public Task AddAsync(TimeSeriesDataContainer container, TimeSeriesBase<double> timeSeries, DataSamplesCommentCreation creation) => throw new NotImplementedException();
+    public DataSamplesCommentManager(EntityStore entityStore)
+    {
+        foreach (var comment in entityStore.SeedComments)
+        {
+            comments.Add((comment.TimeSeriesId, comment.Time, new DataSamplesComment { Id = ++lastId, Type = "Default", Message = comment.Message }));
+        }
+    }
 
-    public Task DeleteAsync(TimeSeriesDataContainer container, TimeSeriesBase<double> timeSeries, DataSamplesCommentDeletion deletion) => throw new NotImplementedException();
+    public Task<DataSamplesComments> FindAsync(TimeSeriesDataContainer container, TimeSeriesBase<double> timeSeries, DataSamplesCommentCriteria criteria)
+    {
+        lock (sync)
+        {
+            return Task.FromResult(new DataSamplesComments
+            {
+                Times = comments.Where(c => c.TimeSeriesId == timeSeries.Id && c.Time >= criteria.Interval.Start && c.Time <= criteria.Interval.End)
+                    .GroupBy(c => c.Time)
+                    .OrderBy(g => g.Key)
+                    .Select(g => new DataSamplesCommentsAtTime { Time = g.Key, Comments = g.Select(c => c.Comment).ToList() })
+                    .ToList()
+            });
+        }
+    }
+
+    public Task AddAsync(TimeSeriesDataContainer container, TimeSeriesBase<double> timeSeries, DataSamplesCommentCreation creation)
+    {
+        lock (sync)
+        {
+            var comment = new DataSamplesComment { Id = ++lastId, Type = creation.Type, Message = creation.Message };
+            comments.AddRange(creation.Times.Select(time => (timeSeries.Id, time, comment)));
+        }
+
+        return Task.CompletedTask;
+    }
+
+    public Task DeleteAsync(TimeSeriesDataContainer container, TimeSeriesBase<double> timeSeries, DataSamplesCommentDeletion deletion)
+    {
+        lock (sync)
+        {
+            comments.RemoveAll(c => c.TimeSeriesId == timeSeries.Id && c.Comment.Id == deletion.Id && (deletion.Times.Count == 0 || deletion.Times.Contains(c.Time)));
+        }
+
+        return Task.CompletedTask;
+    }
 }
 
 public class FormattedDataSampleConverter : IFormattedDataSampleConverter
 {
-    public double? ConvertToReferenceUnitValue(TimeSeriesBase<double> timeSeries, double? value) => throw new NotImplementedException();
+    /// <summary>From the display unit to the unit the series stores (value = (display - offset) / scale).</summary>
+    public double? ConvertToReferenceUnitValue(TimeSeriesBase<double> timeSeries, double? value)
+    {
+        var display = timeSeries.Quantity?.DisplayConfiguration?.DisplayUnit;
+        return value == null || display == null ? value : (value - display.Offset) / display.Scale;
+    }
 }
 
 public class TimeSeriesManager : ITimeSeriesManager
 {
     public Task<TimeSeriesProperties> GetPropertiesAsync(ScalarTimeSeries timeSeries) => throw new NotImplementedException();
-}
-
-/// <summary>The compute engine stand-in.</summary>
-public class ExecutionContext : IExecutionContext
-{
-    private readonly IServiceProvider serviceProvider;
-
-    public ExecutionContext(IServiceProvider serviceProvider) => this.serviceProvider = serviceProvider;
-
-    public IComputeDispatcher StartComputeSession(ILogger logger, bool deletePreviousDataSamples = false) => throw new NotImplementedException();
-
-    public T GetService<T>() => serviceProvider.GetService<T>();
 }
 
 public class DataSourceProviderManager : IDataSourceProviderManager
@@ -57,6 +91,5 @@ internal static class TimeSeriesStandInServiceCollectionExtensions
         .AddSingleton<IDataSamplesCommentManager, DataSamplesCommentManager>()
         .AddSingleton<IFormattedDataSampleConverter, FormattedDataSampleConverter>()
         .AddSingleton<ITimeSeriesManager, TimeSeriesManager>()
-        .AddSingleton<IExecutionContext, ExecutionContext>()
         .AddSingleton<IDataSourceProviderManager, DataSourceProviderManager>();
 }

@@ -2,6 +2,7 @@
 using FendaVia.Em2s;
 using FendaVia.Em2s.Hierarchies;
 using FendaVia.Em2s.TimeSeries;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace Lordetro.Em2s.Application.TimeSeries;
 
@@ -147,11 +148,108 @@ public class ScalarTimeSeriesDataSource : ScalarDataSource
 
     public override bool IsLinkedToHierarchy => true;
 
-    public override Task<DoubleDataSamplesRange> GetDataAsync(IDataSourceContext context, DataSourceIntervalQuery query, CancellationToken cancellationToken = default) => throw new NotImplementedException();
+    /// <summary>The samples of the series in the interval, shifted, scaled and aggregated as the source says; null when the series is gone.</summary>
+    public override async Task<DoubleDataSamplesRange> GetDataAsync(IDataSourceContext context, DataSourceIntervalQuery query, CancellationToken cancellationToken = default)
+    {
+        if (GetTimeSeries(context) is not { } series)
+        {
+            return null;
+        }
 
-    public override Task<DoubleDataSampleInstant> GetDataAsync(IDataSourceContext context, DataSourceInstantQuery query) => throw new NotImplementedException();
+        var stored = await series.GetDataSamplesAsync(new IntervalTimeSeriesQuery(query.StartTime - TimeShift, query.EndTime - TimeShift) { IsIgnored = query.IncludeIgnoredDataSamples ? null : false });
+        var samples = stored.Select(Transform).ToList();
+        if (Aggregation != AggregationFunction.None)
+        {
+            var values = samples.Where(s => s.IsValid && !s.IsMissing).Select(s => s.Value).ToList();
+            samples = values.Count == 0 ? [] :
+            [
+                new DataSample<double>
+                {
+                    Time = query.StartTime,
+                    Value = Aggregation switch
+                    {
+                        AggregationFunction.Average => values.Average(),
+                        AggregationFunction.Minimum => values.Min(),
+                        AggregationFunction.Maximum => values.Max(),
+                        _ => values.Sum()
+                    }
+                }
+            ];
+        }
 
-    public override HierarchyNodeView LocateInHierarchy(IDataSourceInHierarchyContext context) => throw new NotImplementedException();
+        return new DoubleDataSamplesRange
+        {
+            TimeSeriesInformation = await GetInformationAsync(series),
+            Data = samples,
+            Comments = await GetCommentsAsync(context, series, new IntervalTime(query.StartTime - TimeShift, query.EndTime - TimeShift))
+        };
+    }
+
+    /// <summary>The last sample at or before the time; null when the series is gone.</summary>
+    public override async Task<DoubleDataSampleInstant> GetDataAsync(IDataSourceContext context, DataSourceInstantQuery query)
+    {
+        if (GetTimeSeries(context) is not { } series)
+        {
+            return null;
+        }
+
+        var sample = await series.GetDataSampleAsync(new InstantTimeSeriesQuery(query.Time - TimeShift));
+        return new DoubleDataSampleInstant
+        {
+            TimeSeriesInformation = await GetInformationAsync(series),
+            Data = sample == null ? null : Transform(sample),
+            Comments = sample == null ? null : await GetCommentsAsync(context, series, new IntervalTime(sample.Time, sample.Time))
+        };
+    }
+
+    /// <summary>The node of the series in the context's hierarchy (the workspace by default), under the context's node when it names one.</summary>
+    public override HierarchyNodeView LocateInHierarchy(IDataSourceInHierarchyContext context)
+    {
+        var hierarchyService = context.ServiceProvider.GetRequiredService<IHierarchyService>();
+        var definition = hierarchyService.GetDefinition(context.HierarchyName ?? Hierarchy.DefaultHierarchyDefinitions.WorkspaceHierarchy);
+        var root = context.DataSourceId is Guid nodeId ? hierarchyService.GetNode(definition, nodeId) : hierarchyService.GetRootNode(definition, null);
+        return root?.FindEntity(TimeSeriesId);
+    }
+
+    private ScalarTimeSeries GetTimeSeries(IDataSourceContext context) => context.ServiceProvider.GetRequiredService<IEntityStore>().GetEntity(TimeSeriesId) as ScalarTimeSeries;
+
+    private DataSample<double> Transform(DataSample<double> sample) => new()
+    {
+        Time = sample.Time + TimeShift,
+        UpdatedTime = sample.UpdatedTime,
+        IsMissing = sample.IsMissing,
+        Value = sample.IsMissing ? sample.Value : sample.Value * DataScale + DataOffset,
+        IsValid = sample.IsValid,
+        IsIgnored = sample.IsIgnored,
+        Status = sample.Status,
+        Quality = sample.Quality,
+        Tags = sample.Tags
+    };
+
+    private static async Task<TimeSeriesInformation> GetInformationAsync(ScalarTimeSeries series)
+    {
+        var names = new List<string>();
+        for (EntityBase entity = series; entity != null; entity = entity.Parent)
+        {
+            names.Insert(0, entity.Name);
+        }
+
+        return new TimeSeriesInformation
+        {
+            Id = series.Id,
+            Name = series.Name,
+            Path = string.Join("/", names),
+            DisplayUnit = new DisplayUnit { DisplaySymbol = (series.Quantity?.DisplayConfiguration?.DisplayUnit ?? series.Quantity?.Unit)?.Symbol },
+            LockDate = await series.GetLockTimeAsync(null)
+        };
+    }
+
+    private static async Task<DataSamplesComments> GetCommentsAsync(IDataSourceContext context, ScalarTimeSeries series, IntervalTime interval)
+    {
+        var comments = context.ServiceProvider.GetRequiredService<IDataSamplesCommentManager>();
+        var containers = context.ServiceProvider.GetRequiredService<ITimeSeriesDataContainerManager>();
+        return await comments.FindAsync(await containers.GetDefaultAsync(), series, new DataSamplesCommentCriteria(interval));
+    }
 }
 
 public class DataSourceContextFactory
