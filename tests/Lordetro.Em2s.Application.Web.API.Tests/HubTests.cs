@@ -1,0 +1,32 @@
+using System.Net.Http.Headers;
+using System.Text;
+using Microsoft.AspNetCore.SignalR.Client;
+
+namespace Lordetro.Em2s.Application.Web.API.Tests;
+
+public class HubTests : IClassFixture<TestHost>
+{
+    private readonly TestHost host;
+
+    public HubTests(TestHost host) => this.host = host;
+
+    [Theory]
+    [InlineData("hubs/em2s.entity-comment")]
+    [InlineData("hubs/em2s.task")]
+    public async Task Mapped_hubs_accept_connections(string path)
+    {
+        var credentials = Convert.ToBase64String(Encoding.UTF8.GetBytes("operator:operator-pass"));
+        await using var connection = new HubConnectionBuilder()
+            .WithUrl(new Uri(host.Server.BaseAddress, path), options =>
+            {
+                options.HttpMessageHandlerFactory = _ => host.Server.CreateHandler();
+                options.Transports = Microsoft.AspNetCore.Http.Connections.HttpTransportType.LongPolling;
+                options.Headers["Authorization"] = new AuthenticationHeaderValue("Basic", credentials).ToString();
+            })
+            .Build();
+
+        await connection.StartAsync();
+
+        Assert.Equal(HubConnectionState.Connected, connection.State);
+    }
+}
