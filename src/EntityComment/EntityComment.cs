@@ -186,7 +186,7 @@ public record EntityCommentFilterDto
     ///     <cref>First level on Category</cref>
     /// </see>
     /// </summary>
-    [RegularExpression(@"^[a-zA-Z]([a-zA-Z0-9_/]*[a-zA-Z0-9])?$", ErrorMessage = "ValidationMessages:InvalidCategoryFormat")]
+    [EachRegularExpression(@"^[a-zA-Z]([a-zA-Z0-9_/]*[a-zA-Z0-9])?$", ErrorMessage = "ValidationMessages:InvalidCategoryFormat")]
     public IReadOnlyCollection<string>? Categories { get; init; }
     
     /// <summary>

@@ -35,14 +35,9 @@ internal class InMemoryMessageAreaManagementRepository : IMessageAreaManagementR
         return Task.FromResult(stored);
     }
 
-    public Task<UserMessageAreaNotification?> UpdateAsync(UserMessageAreaNotification notification, CancellationToken cancellationToken = default)
-    {
-        if (!notifications.ContainsKey(notification.Id))
-        {
-            return Task.FromResult<UserMessageAreaNotification?>(null);
-        }
-
-        notifications[notification.Id] = notification;
-        return Task.FromResult<UserMessageAreaNotification?>(notification);
-    }
+    /// <summary>
+    /// Replaces the stored notification only while it is still there, so a concurrent delete wins.
+    /// </summary>
+    public Task<UserMessageAreaNotification?> UpdateAsync(UserMessageAreaNotification notification, CancellationToken cancellationToken = default) =>
+        Task.FromResult(notifications.TryGetValue(notification.Id, out var stored) && notifications.TryUpdate(notification.Id, notification, stored) ? notification : null);
 }
