@@ -12,9 +12,9 @@ internal static class MessageAreaServiceCollectionExtensions
     internal static RuntimeInitializationContext AddMessageAreaManagement(this RuntimeInitializationContext context)
     {
         // Transient: a new service is built for each resolution.
+        context.Services.AddTransient<IMessageAreaManagementService, MessageAreaManagementService>();
         context.Services.AddSingleton<IMessageAreaManagementRepository, InMemoryMessageAreaManagementRepository>();
         context.Services.AddSingleton<IMessageAreaNotificationPublisher, BusMessageAreaNotificationPublisher>();
-        context.Services.AddTransient<IMessageAreaManagementService, MessageAreaManagementService>();
         return context;
     }
 
