@@ -6,5 +6,5 @@ namespace Lordetro.Em2s.Application.Web.API;
 internal static class Constants
 {
     public const string ApiRouteBase = "api/em2s.platform";
-    public const string ApiRouteProfiles = "profiles-management";
+    public const string ApiRouteProfiles = "profiles";
 }

@@ -42,6 +42,7 @@ internal static class WebApiModuleSetupExtensions
             .RegisterHierarchyNodeFilter<StatelessWorkspaceHierarchyNodeFilter>(DefaultHierarchyDefinitions.WorkspaceHierarchy)
             .RegisterHierarchyNodeFilter<NavigationNodePermissionEnricher>(DefaultHierarchyDefinitions.NavigationHierarchy)
             .RegisterHierarchyNodeFilter<UserManagementNodePermissionEnricher>(DefaultHierarchyDefinitions.UserManagementHierarchy));
+        context.Services.AddTransient<Lordetro.Em2s.Application.UserManagement.IProfileManagementService, Lordetro.Em2s.Application.UserManagement.ProfileManagementService>();
 
         return context;
     }

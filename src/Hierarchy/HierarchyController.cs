@@ -68,9 +68,9 @@ public class HierarchyController : ControllerBase
             var nodeModels = hierarchyControllerService.GetNodes(criteria);
             return this.OkTyped(nodeModels);
         }
-        catch (HierarchyNotFoundException)
+        catch (HierarchyNotFoundException e)
         {
-            return NotFound();
+            return NotFound(e.Message);
         }
     }
 

@@ -112,10 +112,11 @@ internal class HierarchySearchService : IHierarchySearchService
         //Search in nodes using guids instead of text
         if (Guid.TryParse(searchCriteria.TextCriteria.Text, out var idSearch))
         {
-            // A text that parses as a GUID is taken as a node id and yields exactly one result,
-            // which may be null when no such entity sits under the root.
+            // A text that parses as a GUID is taken as a node id and yields at most one result,
+            // none when no such entity sits under the root.
             var result = rootNode.FindEntity(idSearch);
-            yield return result;
+            if (result != null)
+                yield return result;
             yield break;
         }
 

@@ -1,6 +1,7 @@
 // Stand-in for the platform's host: starts the Web API module the way the platform does.
 using FendaVia.Em2s.Hosting;
 using FendaVia.Em2s.Runtime;
+using Lordetro.Em2s.Application.Hierarchy;
 using Lordetro.Em2s.Application.Web.API;
 using Microsoft.FeatureManagement;
 
@@ -13,6 +14,7 @@ builder.Services.AddSignInStandIn();
 builder.Services.AddAuthorization();
 
 var context = new RuntimeInitializationContext(builder.Services, builder.Configuration);
+context.RegisterNamedHierarchyView<AssetsHierarchyView>(AssetsHierarchyView.Name);
 var module = new WebApiModule();
 module.Initialize(context);
 module.ConfigureMvc(builder.Services.AddControllers());

@@ -72,6 +72,14 @@ public class AuthorizationProvider : IAuthorizationProvider
     public AuthorizationProvider(UserStore userStore) => this.userStore = userStore;
 
     public Task<IEnumerable<Profile>> GetProfilesAsync() => Task.FromResult<IEnumerable<Profile>>(userStore.Profiles.Values.ToList());
+
+    public Task SaveProfileAsync(Profile profile)
+    {
+        userStore.SaveProfile(profile);
+        return Task.CompletedTask;
+    }
+
+    public Task<bool> DeleteProfileAsync(string name) => Task.FromResult(userStore.DeleteProfile(name));
 }
 
 /// <summary>Answers for the user of the current request.</summary>

@@ -78,3 +78,11 @@ public class HierarchyService : IHierarchyService
         }
     }
 }
+
+/// <summary>A view that another module of the platform registers by name: the hierarchy without its data connectors.</summary>
+public class AssetsHierarchyView : IHierarchyView
+{
+    public const string Name = "assets";
+
+    public bool Includes(HierarchyNode node) => node is not EntityHierarchyNode { Entity: DataConnector };
+}

@@ -4,9 +4,24 @@ using Microsoft.Extensions.DependencyInjection;
 
 namespace FendaVia.Em2s.Hosting;
 
+/// <summary>The entities whose name holds the query's text (ignoring case), by name, at most <see cref="SearchQuery.MaxResults"/>.</summary>
 public class EntitySearchSource : ISearchSource
 {
-    public Task<SearchResult> SearchAsync(SearchQuery query, CancellationToken cancellationToken = default) => throw new NotImplementedException();
+    private readonly EntityStore entityStore;
+
+    public EntitySearchSource(EntityStore entityStore) => this.entityStore = entityStore;
+
+    public Task<SearchResult> SearchAsync(SearchQuery query, CancellationToken cancellationToken = default) => Task.FromResult(new SearchResult
+    {
+        Items = entityStore.Entities
+            .Where(e => !string.IsNullOrWhiteSpace(query.Text) && e.Name?.Contains(query.Text.Trim(), StringComparison.OrdinalIgnoreCase) == true)
+            .OrderBy(e => e.Name)
+            .Take(query.MaxResults ?? int.MaxValue)
+            .Select(e => new SearchResultItem { Id = e.Id, Name = e.Name, Type = e.GetType().Name, Path = PathOf(e) })
+            .ToList()
+    });
+
+    private static string PathOf(EntityBase entity) => entity.Parent == null ? entity.Name : $"{PathOf(entity.Parent)}/{entity.Name}";
 }
 
 internal static class SearchStandInServiceCollectionExtensions

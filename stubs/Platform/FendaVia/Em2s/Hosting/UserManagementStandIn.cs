@@ -1,33 +1,121 @@
 // Stand-in for the missing platform: the user management service, over the identity stand-in's user store and directory.
 using Lordetro.Em2s.Application.Authorization;
 using Lordetro.Em2s.Application.UserManagement;
+using Lordetro.Em2s.Identity.HttpClients;
+using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace FendaVia.Em2s.Hosting;
 
+/// <summary>
+/// Works on the user store; an unknown user gives an <see cref="ApiException"/> with status 404, as the identity server's client does.
+/// </summary>
 public class UserManagementService : IUserManagementService
 {
-    public Task<bool> CanBeManagedByCurrentUser(User user) => throw new NotImplementedException();
+    private readonly UserStore userStore;
+    private readonly UserAuthorizationInfoProvider infoProvider;
+    private readonly IHttpContextAccessor httpContextAccessor;
 
-    public Task AddAsync(User user, string password) => throw new NotImplementedException();
+    public UserManagementService(UserStore userStore, UserAuthorizationInfoProvider infoProvider, IHttpContextAccessor httpContextAccessor)
+    {
+        this.userStore = userStore;
+        this.infoProvider = infoProvider;
+        this.httpContextAccessor = httpContextAccessor;
+    }
 
-    public Task ChangePasswordAsync(string oldPassword, string newPassword) => throw new NotImplementedException();
+    /// <summary>
+    /// An administrator manages everyone. Another user manages a user (as given and as stored) who has no platform role
+    /// that the caller lacks and whose every profile the caller holds on the profile's node or one of its ancestors.
+    /// </summary>
+    public async Task<bool> CanBeManagedByCurrentUser(User user)
+    {
+        var info = await infoProvider.GetUserAuthorizationInfoAsync(httpContextAccessor.HttpContext?.User);
+        if (info == null || user == null || info.IsAdministrator)
+        {
+            return info != null;
+        }
 
-    public Task<User> GetUserAsync(string userName) => throw new NotImplementedException();
+        var callerRoles = userStore.Find(info.UserName)?.Roles ?? PlatformRoles.None;
+        return new[] { user, userStore.Find(user.UserName)?.ToUser() }.Where(u => u != null).All(u =>
+            (u.Roles & ~callerRoles) == PlatformRoles.None
+            && (u.Profiles ?? []).All(p => infoProvider.GetUserEntityProfiles(new SecurableHierarchyNode(p.NodeId), info).Any(held => string.Equals(held.Name, p.ProfileName, StringComparison.OrdinalIgnoreCase))));
+    }
 
-    public Task DeleteAsync(string userName) => throw new NotImplementedException();
+    public Task AddAsync(User user, string password)
+    {
+        if (userStore.Find(user.UserName) != null)
+        {
+            throw new ApiException(409, $"The user '{user.UserName}' already exists.");
+        }
 
-    public Task<User> GetCurrentUserAsync() => throw new NotImplementedException();
+        Save(user, password);
+        return Task.CompletedTask;
+    }
 
-    public Task<User> GetUserFromLdapAsync(string userName) => throw new NotImplementedException();
+    public Task ChangePasswordAsync(string oldPassword, string newPassword)
+    {
+        var user = userStore.Find(httpContextAccessor.HttpContext?.User.Identity?.Name);
+        if (user == null || user.Password != oldPassword)
+        {
+            throw new ApiException(400, "The old password is wrong.");
+        }
 
-    public Task<UserManagementSettings> GetUserManagementSettings() => throw new NotImplementedException();
+        Save(user.ToUser(), newPassword);
+        return Task.CompletedTask;
+    }
 
-    public Task<IReadOnlyCollection<User>> GetUsersAsync() => throw new NotImplementedException();
+    public Task<User> GetUserAsync(string userName) => Task.FromResult(Get(userName).ToUser());
 
-    public Task ResetPasswordAsync(string userName, string newPassword) => throw new NotImplementedException();
+    public Task DeleteAsync(string userName)
+    {
+        if (!userStore.Delete(userName))
+        {
+            throw NotFound(userName);
+        }
 
-    public Task UpdateAsync(User user) => throw new NotImplementedException();
+        return Task.CompletedTask;
+    }
+
+    public Task<User> GetCurrentUserAsync() => Task.FromResult(userStore.Find(httpContextAccessor.HttpContext?.User.Identity?.Name)?.ToUser());
+
+    public Task<User> GetUserFromLdapAsync(string userName)
+    {
+        var entry = userStore.Directory.FirstOrDefault(e => string.Equals(e.UserName, userName, StringComparison.OrdinalIgnoreCase)) ?? throw NotFound(userName);
+        return Task.FromResult(new User { UserName = entry.UserName, FirstName = entry.FirstName, LastName = entry.LastName, Email = entry.Email });
+    }
+
+    public Task<UserManagementSettings> GetUserManagementSettings() =>
+        Task.FromResult(new UserManagementSettings { IsLdapEnabled = userStore.Directory.Count > 0, CanChangePassword = true });
+
+    public Task<IReadOnlyCollection<User>> GetUsersAsync() => Task.FromResult<IReadOnlyCollection<User>>(userStore.Users.OrderBy(u => u.UserName).Select(u => u.ToUser()).ToList());
+
+    public Task ResetPasswordAsync(string userName, string newPassword)
+    {
+        Save(Get(userName).ToUser(), newPassword);
+        return Task.CompletedTask;
+    }
+
+    /// <summary>Replaces the user's names, e-mail, roles and profiles; the password stays.</summary>
+    public Task UpdateAsync(User user)
+    {
+        Save(user, Get(user.UserName).Password);
+        return Task.CompletedTask;
+    }
+
+    private StoredUser Get(string userName) => userStore.Find(userName) ?? throw NotFound(userName);
+
+    private static ApiException NotFound(string userName) => new(404, $"The user '{userName}' does not exist.");
+
+    private void Save(User user, string password) => userStore.Save(new StoredUser
+    {
+        UserName = user.UserName,
+        Password = password,
+        FirstName = user.FirstName,
+        LastName = user.LastName,
+        Email = user.Email,
+        Roles = user.Roles,
+        Profiles = (user.Profiles ?? []).Select(p => new UserProfileAssignment { NodeId = p.NodeId, ProfileName = p.ProfileName }).ToList()
+    });
 }
 
 internal static class UserManagementStandInServiceCollectionExtensions

@@ -113,10 +113,14 @@ public static class AuthorizationCheckerHelper
     public static Task<bool> CanManageEntityCommentAsync(IAuthorizationChecker checker, Guid nodeId) => checker.IsGrantedAsync(PlatformHierarchicalPermissions.ManageEntityComment, nodeId);
 }
 
-/// <summary>A profile: a name and the permissions it grants.</summary>
+/// <summary>A profile: a name (its id), the permissions it grants, and whether a user made it (else it is built in).</summary>
 public class Profile
 {
     public string Name { get; set; }
+
+    public string DisplayName { get; set; }
+
+    public bool UserDefined { get; set; }
 
     public List<string> Permissions { get; set; } = [];
 }
@@ -169,6 +173,11 @@ public interface IUserAuthorizationInfoProvider
 public interface IAuthorizationProvider
 {
     Task<IEnumerable<Profile>> GetProfilesAsync();
+
+    /// <summary>Adds the profile, or replaces the one of the same name.</summary>
+    Task SaveProfileAsync(Profile profile);
+
+    Task<bool> DeleteProfileAsync(string name);
 }
 
 public static class HierarchyNodeViewAuthorizationExtensions

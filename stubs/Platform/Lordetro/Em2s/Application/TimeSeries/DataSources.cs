@@ -110,6 +110,7 @@ public interface IDataSourceInHierarchyContext : IDataSourceContext
     string HierarchyName { get; }
 }
 
+[System.Text.Json.Serialization.JsonConverter(typeof(DataSourceJsonConverter<DataSource>))]
 public abstract class DataSource
 {
     public virtual bool IsLinkedToHierarchy => false;
