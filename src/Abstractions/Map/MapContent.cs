@@ -1,3 +1,5 @@
+using System.Text.Json.Serialization;
+using Lordetro.Em2s.Application.BuildingBlocks.Json;
 using Lordetro.Em2s.Configuration.Abstractions.Entities;
 using Lordetro.Em2s.Application.Dashboard.Widgets.Map;
 
@@ -12,9 +14,9 @@ public interface IMapContentProvider
 }
 
 /// <summary>
-/// Where a map's content comes from; <see cref="Type"/> names the kind of source.
+/// Where a map's content comes from; <see cref="Type"/> names the kind of source (a source of an unknown kind is read as this base).
 /// </summary>
-public abstract class MapContentSourceBase
+public class MapContentSourceBase
 {
     public string Type { get; init; }
 }
@@ -42,6 +44,7 @@ public class MapContentQuery
     public MapContentQueryFilter Filter { get; init; } = new();
 }
 
+[JsonConverter(typeof(JsonTypeConverter<MapLayerBase>))]
 public abstract class MapLayerBase
 {
     public string Id { get; init; }
@@ -82,6 +85,7 @@ public class GeoLocation
     public double Longitude { get; }
 }
 
+[JsonConverter(typeof(JsonTypeConverter<MapMarkerBase>))]
 public abstract class MapMarkerBase
 {
     public Guid Id { get; init; }

@@ -1,5 +1,7 @@
 // Stand-in for the missing platform: the configuration of a map widget and of its layers.
 using System.Globalization;
+using System.Text.Json.Serialization;
+using Lordetro.Em2s.Application.BuildingBlocks.Json;
 
 namespace Lordetro.Em2s.Application.Dashboard.Widgets.Map;
 
@@ -10,12 +12,18 @@ public class MapWidgetLayerBuilderRegistration
     public Type Builder { get; init; }
 }
 
-public abstract class MapWidgetLayerConfigurationBase
+/// <summary>Read from JSON as the configuration class of its type; one of another type keeps only its type.</summary>
+[JsonConverter(typeof(MapWidgetLayerConfigurationConverter))]
+public class MapWidgetLayerConfigurationBase
 {
     public string Id { get; set; }
 
-    public abstract string Type { get; }
+    public virtual string Type { get; init; }
 }
+
+public class MapWidgetLayerConfigurationConverter() : JsonTypeConverter<MapWidgetLayerConfigurationBase>(
+    type => type switch { "Wms" => typeof(MapWidgetWmsLayerConfiguration), "Marker" => typeof(MapWidgetMarkerLayerConfiguration), _ => null },
+    type => new MapWidgetLayerConfigurationBase { Type = type });
 
 public class MapWidgetWmsLayerConfiguration : MapWidgetLayerConfigurationBase
 {
