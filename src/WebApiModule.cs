@@ -137,6 +137,7 @@ public class WebApiModule : ModuleBase
         // This hub is always mapped, even when the EntityComment OpenAPI document is turned off.
         builder.MapHub<EntityComment.EntityCommentHub>("hubs/em2s.entity-comment");
         builder.MapHub<Tasks.TaskHub>("hubs/em2s.task");
+        builder.MapHub<Dashboard.Hub.DashboardHub>("hubs/em2s.dashboard");
     }
 
     ///<inheritdoc/>

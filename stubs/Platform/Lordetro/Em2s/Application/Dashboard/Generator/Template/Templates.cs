@@ -70,8 +70,6 @@ public class FixedLayoutPageTemplate : PageTemplateBase
 
 public class DashboardTemplate
 {
-    public string Name { get; set; }
-
     public Dictionary<string, object> Attributes { get; set; } = [];
 
     public PageTemplateBase Page { get; set; }

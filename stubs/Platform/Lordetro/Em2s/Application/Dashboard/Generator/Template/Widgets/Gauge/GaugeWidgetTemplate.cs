@@ -1,4 +1,4 @@
-// Stand-in for the missing platform: the gauge widget template.
+// Stand-in for the missing platform: the gauge widget template and the context its data source is resolved in.
 namespace Lordetro.Em2s.Application.Dashboard.Generator.Template.Widgets.Gauge;
 
 public class GaugeWidgetTemplate : WidgetTemplateBase
@@ -8,4 +8,8 @@ public class GaugeWidgetTemplate : WidgetTemplateBase
     public double Max { get; set; } = 100;
 
     public DataSourceReferenceTemplate DataSource { get; set; }
+}
+
+public class GaugeGenerationContext : WidgetDataSourceGenerationContextBase
+{
 }
