@@ -131,7 +131,7 @@ public class WebApiModule : ModuleBase
     /// <param name="builder">The endpoint route builder.</param>
     protected override void OnMapEndpoints(Microsoft.AspNetCore.Routing.IEndpointRouteBuilder builder)
     {
-        // The base endpoints are mapped first, then the two SignalR hubs; clients connect to these
+        // The base endpoints are mapped first, then the SignalR hubs; clients connect to these
         // exact paths.
         base.OnMapEndpoints(builder);
         // This hub is always mapped, even when the EntityComment OpenAPI document is turned off.

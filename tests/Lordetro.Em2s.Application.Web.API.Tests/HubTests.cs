@@ -13,6 +13,7 @@ public class HubTests : IClassFixture<TestHost>
     [Theory]
     [InlineData("hubs/em2s.entity-comment")]
     [InlineData("hubs/em2s.task")]
+    [InlineData("hubs/em2s.dashboard")]
     public async Task Mapped_hubs_accept_connections(string path)
     {
         var credentials = Convert.ToBase64String(Encoding.UTF8.GetBytes("operator:operator-pass"));
