@@ -2,10 +2,10 @@ namespace Lordetro.Em2s.Application.Web.API.Infrastructure;
 
 internal static class ConfigurationExtensions
 {
-    public const string StatelessKey = "Em2s:Stateless";
-
     /// <summary>
-    /// Whether the platform runs without the entity configuration store.
+    /// Whether the platform runs without the entity configuration store: the feature flag that
+    /// <see cref="Settings.FeatureManagerExtensions.IsStatelessFeatureEnabledAsync"/> reads.
     /// </summary>
-    public static bool IsStateless(this IConfiguration configuration) => configuration.GetValue<bool>(StatelessKey);
+    public static bool IsStateless(this IConfiguration configuration) =>
+        configuration.GetValue<bool>("FeatureManagement:" + Settings.FeatureManagerExtensions.StatelessFeature);
 }

@@ -42,7 +42,7 @@ internal class DataEditServiceAuditlogDecorator : IDataEditService
         var validatedTimeSeriesGuids = new List<Guid>();
         int manualEnterSampleCount = 0;
         int validatedDataSampleCount = 0;
-        foreach (var sample in data)
+        foreach (var sample in data.Where(d => d.Data != null))
         {
             // A series counts as manually entered when any of its samples is flagged as user
             // input.

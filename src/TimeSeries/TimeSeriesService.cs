@@ -129,6 +129,8 @@ namespace Lordetro.Em2s.Application.Web.API.TimeSeries
             DoubleDataSamplesResult[] results = await Task
                 .WhenAll(query.DataSources.Select(ds => this.RetrieveDataSamplesWithCommentsAsync(ds, dataSourceContext, query.Query)))
                 .ConfigureAwait(true);
+            // Sources that return nothing are dropped, as in the non-synchronized read.
+            results = results.Where(r => r != null).ToArray();
 
             // The time index is the union of every series' timestamps, without duplicates and in
             // ascending order, so a time present in only one series still gets its own row. For
@@ -199,7 +201,6 @@ namespace Lordetro.Em2s.Application.Web.API.TimeSeries
                     ? Path.GetFileNameWithoutExtension(fileName.GetValidStringForFileName())
                     : ResourcesUI.ExportFileName)
                 + "_" + this.timeService.GetCurrentLocalTime().ToString("yyyyMMdd_HHmmss");
-            fileNameBase = string.Format(fileNameBase);
 
             var stream = new MemoryStream();
             string extension;

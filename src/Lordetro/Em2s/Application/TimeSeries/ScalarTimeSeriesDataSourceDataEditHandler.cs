@@ -26,7 +26,7 @@ namespace Lordetro.Em2s.Application.TimeSeries
             dataSource.Aggregation = AggregationFunction.None;
             var dataSamplesRange = await dataSource.GetDataAsync(context, query, cancellationToken);
 
-            dataSamplesRange.TimeSeriesInformation.IsReadonly = IsEditable(dataSource);
+            dataSamplesRange.TimeSeriesInformation.IsReadonly = !IsEditable(dataSource);
 
             return dataSamplesRange;
         }
