@@ -32,7 +32,7 @@ public static class TranslationsExtensions
         {
             HierarchyNodeId = hierarchyNodeId,
             Format = criteria.Format,
-            Filters = FromDto(criteria.Filters)
+            Filters = criteria.Filters?.FromDto()
         };
     }
 
