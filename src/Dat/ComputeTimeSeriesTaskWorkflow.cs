@@ -116,6 +116,7 @@ namespace Lordetro.Em2s.Application.Web.API.Dat
                     timeSeriesIntervals.Max(t => t.EndTime)
                 );
 
+                var stepWatch = System.Diagnostics.Stopwatch.StartNew();
                 IComputeDispatcher computeDispatcher = null;
                 IReadOnlyList<TimeSeriesComputeInterval> timeSeriesComputeIntervals = timeSeriesIntervals.Select(o => new TimeSeriesComputeInterval(o.TimeSeries, new FiniteIntervalTime(o.StartTime, o.EndTime))).ToList();
                 ComputeResults[] computationResults = null;
@@ -150,7 +151,7 @@ namespace Lordetro.Em2s.Application.Web.API.Dat
                 // handlers, so the next slice starts after listeners finish.
                 await this.PublishAcquisitionStepCompletedEventAsync(timeSeriesComputeIntervals, computationResults, options.CancellationToken);
 
-                this.logger.LogInformation(TimeSeriesDataAdministrationResources.ComputeTimeSeriesStepEnd, currentStep + 1, groups.Count);
+                this.logger.LogInformation(TimeSeriesDataAdministrationResources.ComputeTimeSeriesStepEnd, $"{currentStep + 1}/{groups.Count}", timeSeriesIntervals.Min(t => t.StartTime), timeSeriesIntervals.Max(t => t.EndTime), stepWatch.Elapsed.TotalSeconds);
             }
 
             options.Progress.Report(1, 1);

@@ -61,7 +61,7 @@ internal static class TaskInstanceExtensions
                     }
                     else
                     {
-                        taskInstance.TaskAttributes[key] = new TaskAttributeDto { Label = (string)taskMetaDataAttribute.Label, Value = taskMetaDataAttribute.Value.ToString() };
+                        taskInstance.TaskAttributes[key] = new TaskAttributeDto { Label = (string)taskMetaDataAttribute.Label, Value = taskMetaDataAttribute.Value?.ToString() };
                     }
 
                     break;

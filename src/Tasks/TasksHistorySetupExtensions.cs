@@ -34,7 +34,11 @@ namespace Lordetro.Em2s.Application.Web.API.Tasks
                 opt =>
                 {
                     opt.RegisterInternalEventHandler<TasksHistoryEventHandler, ITaskCompleted>()
-                        .RegisterInternalEventHandler<TaskEventHubGateway, ITaskCreated>();
+                        .RegisterInternalEventHandler<TaskEventHubGateway, ITaskCreated>()
+                        .RegisterInternalEventHandler<TaskEventHubGateway, ITaskProgressUpdated>()
+                        .RegisterInternalEventHandler<TaskEventHubGateway, ITaskCompleted>()
+                        .RegisterInternalEventHandler<TaskEventHubGateway, ITaskScheduled>()
+                        .RegisterInternalEventHandler<TaskEventHubGateway, ISchedulerStarted>();
                 });
             
             // The purge task is registered through the scheduler feature, so it only runs where

@@ -76,7 +76,18 @@ public class FormattedDataSampleConverter : IFormattedDataSampleConverter
 
 public class TimeSeriesManager : ITimeSeriesManager
 {
-    public Task<TimeSeriesProperties> GetPropertiesAsync(ScalarTimeSeries timeSeries) => throw new NotImplementedException();
+    /// <summary>The times of the first and last stored samples, the lock time and the last computation time.</summary>
+    public async Task<TimeSeriesProperties> GetPropertiesAsync(ScalarTimeSeries timeSeries)
+    {
+        var samples = (await timeSeries.GetDataSamplesAsync(new IntervalTimeSeriesQuery(DateTime.MinValue, DateTime.MaxValue))).ToList();
+        return new TimeSeriesProperties
+        {
+            FirstDataSampleTime = samples.FirstOrDefault()?.Time,
+            LastDataSampleTime = samples.LastOrDefault()?.Time,
+            LockTime = await timeSeries.GetLockTimeAsync(null),
+            LastComputeTime = timeSeries.LastComputeTime
+        };
+    }
 }
 
 public class DataSourceProviderManager : IDataSourceProviderManager

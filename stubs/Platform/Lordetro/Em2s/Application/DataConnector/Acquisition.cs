@@ -71,5 +71,47 @@ public class AcquisitionTaskGroupExecutionContext
         this.logger = logger;
     }
 
-    public Task RunAcquisitionAsync() => throw new NotImplementedException();
+    /// <summary>
+    /// Reads each series' device in steps of the options' step over its interval: one value at each multiple of the
+    /// connector's period (a daily sine around 10), written as raw samples.
+    /// </summary>
+    public async Task RunAcquisitionAsync()
+    {
+        var connectorOptions = options.DataConnectorOptions;
+        var sources = connectorOptions.TimeSeriesSources
+            .Select(s => (Series: (TimeSeriesBase<double>)s.TimeSeries, Start: s.StartTime ?? connectorOptions.StartTime ?? s.EndTime, s.EndTime))
+            .Select(s => (s.Series, s.Start, s.EndTime, Steps: Math.Max(1, (int)Math.Ceiling((s.EndTime - s.Start) / options.Step))))
+            .ToList();
+        int total = sources.Sum(s => s.Steps), done = 0;
+        foreach (var (series, start, end, steps) in sources)
+        {
+            var source = (TimeSeriesDataConnectorSource<double>)series.Source;
+            var period = source.DataConnector.Period.Ticks;
+            if (connectorOptions.DeletePreviousDataSamples)
+            {
+                series.DeleteDataSamples(new DataSamplesDeletionCriteria(start, end));
+            }
+
+            for (var step = 0; step < steps; step++)
+            {
+                connectorOptions.CancellationToken.ThrowIfCancellationRequested();
+                var from = start + options.Step * step;
+                var to = step == steps - 1 ? end.AddTicks(1) : from + options.Step;
+                var samples = new List<DataSample<double>>();
+                for (var time = new DateTime((from.Ticks + period - 1) / period * period, DateTimeKind.Utc); time < to; time = time.AddTicks(period))
+                {
+                    samples.Add(new DataSample<double> { Time = time, Value = Math.Round(10 + 5 * Math.Sin(time.TimeOfDay.TotalHours * Math.PI / 12), 3), Status = DataSampleStatus.Raw });
+                }
+
+                await series.SaveDataSamplesAsync(samples);
+                if (connectorOptions.UpdateLastAcquisitionTime && samples.Count > 0 && !(source.TimeOfLastReceivedValue >= samples[^1].Time))
+                {
+                    source.TimeOfLastReceivedValue = samples[^1].Time;
+                }
+
+                logger?.LogInformation("Acquired {Count} samples of {TimeSeries} from {Start} to {End}", samples.Count, series.Name, from, to > end ? end : to);
+                connectorOptions.Progress.Report(++done, total);
+            }
+        }
+    }
 }
