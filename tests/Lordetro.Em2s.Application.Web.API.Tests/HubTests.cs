@@ -4,6 +4,8 @@ using Microsoft.AspNetCore.SignalR.Client;
 
 namespace Lordetro.Em2s.Application.Web.API.Tests;
 
+// The task hub keeps its connected users in a static list, so its tests do not run beside each other.
+[Collection("Task hub")]
 public class HubTests : IClassFixture<TestHost>
 {
     private readonly TestHost host;

@@ -15,6 +15,7 @@ using Microsoft.Extensions.DependencyInjection;
 
 namespace Lordetro.Em2s.Application.Web.API.Tests;
 
+[Collection("Task hub")]
 public class TaskTests : IClassFixture<TestHost>
 {
     private static readonly Guid PurgeTaskId = new("DC11995B-9B10-4AA0-89A7-F63487D14619");
