@@ -113,5 +113,5 @@ public class SeedData
 
     public List<SeedEntity> Entities { get; set; } = [];
 
-    public static SeedData Load(string path) => JsonSerializer.Deserialize<SeedData>(File.ReadAllText(path), JsonSerializerOptions.Web);
+    public static SeedData Load(string path) => JsonSerializer.Deserialize<SeedData>(File.ReadAllText(path), new JsonSerializerOptions(JsonSerializerOptions.Web) { ReadCommentHandling = JsonCommentHandling.Skip });
 }
