@@ -1,9 +1,7 @@
 using System.Net;
 using System.Net.Http.Json;
-using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
-using Microsoft.AspNetCore.Http.Connections;
 using Microsoft.AspNetCore.SignalR.Client;
 
 namespace Lordetro.Em2s.Application.Web.API.Tests;
@@ -127,14 +125,7 @@ public class DashboardTests : IClassFixture<TestHost>
         await PutAsync(client, id, "Locked", TestHost.PumpA, new { kind = "lock" });
         var messages = new List<JsonElement>();
         var received = new SemaphoreSlim(0);
-        await using var hub = new HubConnectionBuilder()
-            .WithUrl(new Uri(host.Server.BaseAddress, "hubs/em2s.dashboard"), o =>
-            {
-                o.HttpMessageHandlerFactory = _ => host.Server.CreateHandler();
-                o.Transports = HttpTransportType.LongPolling;
-                o.Headers["Authorization"] = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes("supervisor:supervisor-pass"));
-            })
-            .Build();
+        await using var hub = host.HubFor(TestHost.Supervisor, "hubs/em2s.dashboard");
         hub.On<JsonElement>("UpdateConfigStatus", m =>
         {
             messages.Add(m);

@@ -1,6 +1,5 @@
 using System.Net;
 using System.Net.Http.Json;
-using System.Security.Claims;
 using System.Text.Json.Nodes;
 using FendaVia.Em2s;
 using FendaVia.Em2s.Execution;
@@ -8,7 +7,6 @@ using FendaVia.Em2s.TimeSeries;
 using Lordetro.Em2s.Application.Audit;
 using Lordetro.Em2s.Application.Web.API.Dat;
 using Lordetro.Em2s.Application.Web.API.Tasks;
-using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Lordetro.Em2s.Application.Web.API.Tests;
@@ -23,14 +21,7 @@ internal static class DataAdministration
     public static async Task<T> AsUser<T>(this TestHost host, string user, Func<ITimeSeriesDataAdministrationService, Task<T>> call)
     {
         using var scope = host.Services.CreateScope();
-        var claims = new List<Claim> { new(ClaimTypes.Name, user), new(ClaimTypes.NameIdentifier, user) };
-        if (user == TestHost.Admin)
-        {
-            claims.Add(new Claim(ClaimTypes.Role, "Admin"));
-        }
-
-        scope.ServiceProvider.GetRequiredService<IHttpContextAccessor>().HttpContext = new DefaultHttpContext { User = new ClaimsPrincipal(new ClaimsIdentity(claims, "Basic")), RequestServices = scope.ServiceProvider };
-        return await call(scope.ServiceProvider.GetRequiredService<ITimeSeriesDataAdministrationService>());
+        return await call(scope.SignedIn(user).GetRequiredService<ITimeSeriesDataAdministrationService>());
     }
 
     public static ActionQuery Query(Guid node, DateTime start, DateTime? end, params Guid[] entities) =>

@@ -28,13 +28,7 @@ public class EntityCommentTests : IClassFixture<TestHost>
     private async Task<(HubConnection Connection, ConcurrentQueue<string> Received)> ConnectAsync()
     {
         var received = new ConcurrentQueue<string>();
-        var connection = new HubConnectionBuilder()
-            .WithUrl(new Uri(host.Server.BaseAddress, "hubs/em2s.entity-comment"), o =>
-            {
-                o.HttpMessageHandlerFactory = _ => host.Server.CreateHandler();
-                o.Headers["Authorization"] = host.ClientFor(TestHost.Supervisor).DefaultRequestHeaders.Authorization.ToString();
-            })
-            .Build();
+        var connection = host.HubFor(TestHost.Supervisor, "hubs/em2s.entity-comment");
         foreach (var method in new[] { "OnEntityCommentCreated", "OnEntityCommentUpdated", "OnEntityCommentDeleted" })
         {
             connection.On<UltraLightEntityCommentDto>(method, c => received.Enqueue($"{method} {c.Id}"));

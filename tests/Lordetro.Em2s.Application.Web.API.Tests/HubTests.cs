@@ -1,5 +1,3 @@
-using System.Net.Http.Headers;
-using System.Text;
 using Microsoft.AspNetCore.SignalR.Client;
 
 namespace Lordetro.Em2s.Application.Web.API.Tests;
@@ -18,15 +16,7 @@ public class HubTests : IClassFixture<TestHost>
     [InlineData("hubs/em2s.dashboard")]
     public async Task Mapped_hubs_accept_connections(string path)
     {
-        var credentials = Convert.ToBase64String(Encoding.UTF8.GetBytes("operator:operator-pass"));
-        await using var connection = new HubConnectionBuilder()
-            .WithUrl(new Uri(host.Server.BaseAddress, path), options =>
-            {
-                options.HttpMessageHandlerFactory = _ => host.Server.CreateHandler();
-                options.Transports = Microsoft.AspNetCore.Http.Connections.HttpTransportType.LongPolling;
-                options.Headers["Authorization"] = new AuthenticationHeaderValue("Basic", credentials).ToString();
-            })
-            .Build();
+        await using var connection = host.HubFor(TestHost.Operator, path);
 
         await connection.StartAsync();
 

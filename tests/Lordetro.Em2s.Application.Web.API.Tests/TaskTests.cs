@@ -1,6 +1,5 @@
 using System.Net;
 using System.Net.Http.Json;
-using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using FendaVia.Em2s;
@@ -9,7 +8,6 @@ using FendaVia.Em2s.Hosting;
 using FendaVia.Em2s.Runtime;
 using Lordetro.Em2s.Application.Web.API.Tasks;
 using Lordetro.Em2s.Bus;
-using Microsoft.AspNetCore.Http.Connections;
 using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -141,14 +139,7 @@ public class TaskTests : IClassFixture<TestHost>
     private async Task<(HubConnection, List<(string Method, JsonElement Payload)>)> ConnectAsync(string user)
     {
         var received = new List<(string Method, JsonElement Payload)>();
-        var connection = new HubConnectionBuilder()
-            .WithUrl(new Uri(host.Server.BaseAddress, "hubs/em2s.task"), options =>
-            {
-                options.Transports = HttpTransportType.LongPolling;
-                options.HttpMessageHandlerFactory = _ => host.Server.CreateHandler();
-                options.Headers["Authorization"] = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes($"{user}:{user}-pass"));
-            })
-            .Build();
+        var connection = host.HubFor(user, "hubs/em2s.task");
         foreach (var method in new[] { "OnTaskCreatedEvent", "OnTaskProgressUpdatedEvent", "OnTaskCompletedEvent", "OnTaskScheduledEvent", "OnSchedulerStartedEvent" })
         {
             connection.On<JsonElement>(method, payload =>

@@ -1,6 +1,11 @@
 using System.Net.Http.Headers;
+using System.Security.Claims;
 using System.Text;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Http.Connections;
 using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.AspNetCore.SignalR.Client;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace Lordetro.Em2s.Application.Web.API.Tests;
 
@@ -30,8 +35,40 @@ public sealed class TestHost : WebApplicationFactory<Program>
     public HttpClient ClientFor(string userName, string password = null)
     {
         var client = CreateClient();
-        var credentials = Convert.ToBase64String(Encoding.UTF8.GetBytes($"{userName}:{password ?? userName + "-pass"}"));
-        client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", credentials);
+        client.DefaultRequestHeaders.Authorization = Credentials(userName, password);
         return client;
+    }
+
+    /// <summary>
+    /// A connection (not started) to the hub at the path, signed in as the user.
+    /// </summary>
+    public HubConnection HubFor(string userName, string path) => new HubConnectionBuilder()
+        .WithUrl(new Uri(Server.BaseAddress, path), options =>
+        {
+            options.HttpMessageHandlerFactory = _ => Server.CreateHandler();
+            options.Transports = HttpTransportType.LongPolling;
+            options.Headers["Authorization"] = Credentials(userName, null).ToString();
+        })
+        .Build();
+
+    private static AuthenticationHeaderValue Credentials(string userName, string password) =>
+        new("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes($"{userName}:{password ?? userName + "-pass"}")));
+}
+
+public static class SignedInScope
+{
+    /// <summary>
+    /// Signs the scope's requests in as the user (with the Admin role for the administrator) and gives its services.
+    /// </summary>
+    public static IServiceProvider SignedIn(this IServiceScope scope, string userName)
+    {
+        var claims = new List<Claim> { new(ClaimTypes.Name, userName), new(ClaimTypes.NameIdentifier, userName) };
+        if (userName == TestHost.Admin)
+        {
+            claims.Add(new Claim(ClaimTypes.Role, "Admin"));
+        }
+
+        scope.ServiceProvider.GetRequiredService<IHttpContextAccessor>().HttpContext = new DefaultHttpContext { User = new ClaimsPrincipal(new ClaimsIdentity(claims, "Basic")), RequestServices = scope.ServiceProvider };
+        return scope.ServiceProvider;
     }
 }

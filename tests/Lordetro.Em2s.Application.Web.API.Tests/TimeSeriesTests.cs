@@ -1,7 +1,6 @@
 using System.Globalization;
 using System.IO.Compression;
 using System.Net.Http.Json;
-using System.Security.Claims;
 using System.Text.Json.Nodes;
 using ClosedXML.Excel;
 using FendaVia.Em2s.TimeSeries;
@@ -9,26 +8,15 @@ using Lordetro.Em2s.Application.TimeSeries;
 using Lordetro.Em2s.Application.Web.API.DataExporter;
 using Lordetro.Em2s.Application.Web.API.TimeSeries;
 using Microsoft.AspNetCore.Hosting;
-using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Lordetro.Em2s.Application.Web.API.Tests;
 
-/// <summary>Scopes of the host's services signed in as a user, and queries over the seed samples (hourly from <see cref="Start"/>).</summary>
+/// <summary>Queries over the seed samples (hourly from <see cref="Start"/>).</summary>
 internal static class TimeSeriesTestData
 {
     public static readonly DateTime Start = new(2026, 12, 1, 0, 0, 0, DateTimeKind.Utc);
-
-    public static IServiceProvider SignedIn(this IServiceScope scope, string userName)
-    {
-        scope.ServiceProvider.GetRequiredService<IHttpContextAccessor>().HttpContext = new DefaultHttpContext
-        {
-            User = new ClaimsPrincipal(new ClaimsIdentity([new Claim(ClaimTypes.Name, userName)], "Basic")),
-            RequestServices = scope.ServiceProvider
-        };
-        return scope.ServiceProvider;
-    }
 
     public static DataQuery<DataSourceIntervalQuery, ScalarDataSource> Query(params ScalarDataSource[] sources) => new()
     {
