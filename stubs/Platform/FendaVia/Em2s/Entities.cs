@@ -59,6 +59,18 @@ public abstract class EntityBase : IEntityBase
 
     public void SetAttachedProperty<T>(T value) => attachedProperties[typeof(T)] = value;
 
+    /// <summary>The entity and its parents, from the entity up.</summary>
+    public IEnumerable<EntityBase> AncestorsAndSelf()
+    {
+        for (var entity = this; entity != null; entity = entity.Parent)
+        {
+            yield return entity;
+        }
+    }
+
+    /// <summary>The names from the root entity down to this one, joined by "/".</summary>
+    public string GetPath() => string.Join("/", AncestorsAndSelf().Reverse().Select(e => e.Name));
+
     public override string ToString() => Name;
 }
 

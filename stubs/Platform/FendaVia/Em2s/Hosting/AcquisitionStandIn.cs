@@ -25,7 +25,7 @@ public class AcquisitionService : IAcquisitionService
     {
         var now = timeService.GetCurrentUtcTime();
         var result = new List<AcquisitionModel>();
-        foreach (var series in entityStore.GetAll<ScalarTimeSeries>().Where(s => criteria.HierarchyNodeId == Guid.Empty || AncestorsAndSelf(s).Any(e => e.Id == criteria.HierarchyNodeId)))
+        foreach (var series in entityStore.GetAll<ScalarTimeSeries>().Where(s => criteria.HierarchyNodeId == Guid.Empty || s.AncestorsAndSelf().Any(e => e.Id == criteria.HierarchyNodeId)))
         {
             var connector = (series.Source as IDataConnectorTimeSeriesSource)?.DataConnector;
             var last = (await series.GetDataSamplesAsync(new IntervalTimeSeriesQuery(DateTime.MinValue, DateTime.MaxValue))).LastOrDefault(s => !s.IsMissing)?.Time;
@@ -38,7 +38,7 @@ public class AcquisitionService : IAcquisitionService
                 EntityType = series.Parent?.GetType().Name,
                 EntityTypeDisplayName = series.Parent?.GetType().Name,
                 TimeSeriesName = series.Name,
-                TimeSeriesFullName = string.Join("/", AncestorsAndSelf(series).Reverse().Select(e => e.Name)),
+                TimeSeriesFullName = series.GetPath(),
                 ConnectorName = connector?.Name,
                 TimeOfLastValue = last,
                 DurationSinceLastValue = now - last,
@@ -85,14 +85,6 @@ public class AcquisitionService : IAcquisitionService
         var csv = criteria.Format == AcquisitionExportFormat.Csv;
         workbook.Save(stream, csv ? SaveFormat.CSV : SaveFormat.Xlsx);
         return $"Acquisitions_{timeService.GetCurrentLocalTime():yyyyMMdd_HHmmss}.{(csv ? "csv" : "xlsx")}";
-    }
-
-    private static IEnumerable<EntityBase> AncestorsAndSelf(EntityBase entity)
-    {
-        for (; entity != null; entity = entity.Parent)
-        {
-            yield return entity;
-        }
     }
 }
 

@@ -49,20 +49,7 @@ public class UserAuthorizationInfoProvider : IUserAuthorizationInfoProvider
             .ToList();
     }
 
-    public IEnumerable<Guid> AncestorsAndSelf(Guid nodeId)
-    {
-        var entity = entityStore.GetEntity(nodeId);
-        if (entity == null)
-        {
-            yield return nodeId;
-            yield break;
-        }
-
-        for (; entity != null; entity = entity.Parent)
-        {
-            yield return entity.Id;
-        }
-    }
+    public IEnumerable<Guid> AncestorsAndSelf(Guid nodeId) => entityStore.GetEntity(nodeId)?.AncestorsAndSelf().Select(e => e.Id) ?? [nodeId];
 }
 
 public class AuthorizationProvider : IAuthorizationProvider

@@ -17,11 +17,9 @@ public class EntitySearchSource : ISearchSource
             .Where(e => !string.IsNullOrWhiteSpace(query.Text) && e.Name?.Contains(query.Text.Trim(), StringComparison.OrdinalIgnoreCase) == true)
             .OrderBy(e => e.Name)
             .Take(query.MaxResults ?? int.MaxValue)
-            .Select(e => new SearchResultItem { Id = e.Id, Name = e.Name, Type = e.GetType().Name, Path = PathOf(e) })
+            .Select(e => new SearchResultItem { Id = e.Id, Name = e.Name, Type = e.GetType().Name, Path = e.GetPath() })
             .ToList()
     });
-
-    private static string PathOf(EntityBase entity) => entity.Parent == null ? entity.Name : $"{PathOf(entity.Parent)}/{entity.Name}";
 }
 
 internal static class SearchStandInServiceCollectionExtensions

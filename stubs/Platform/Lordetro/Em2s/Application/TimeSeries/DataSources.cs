@@ -227,23 +227,15 @@ public class ScalarTimeSeriesDataSource : ScalarDataSource
         Tags = sample.Tags
     };
 
-    private static async Task<TimeSeriesInformation> GetInformationAsync(ScalarTimeSeries series)
-    {
-        var names = new List<string>();
-        for (EntityBase entity = series; entity != null; entity = entity.Parent)
-        {
-            names.Insert(0, entity.Name);
-        }
-
-        return new TimeSeriesInformation
+    private static async Task<TimeSeriesInformation> GetInformationAsync(ScalarTimeSeries series) =>
+        new()
         {
             Id = series.Id,
             Name = series.Name,
-            Path = string.Join("/", names),
+            Path = series.GetPath(),
             DisplayUnit = new DisplayUnit { DisplaySymbol = (series.Quantity?.DisplayConfiguration?.DisplayUnit ?? series.Quantity?.Unit)?.Symbol },
             LockDate = await series.GetLockTimeAsync(null)
         };
-    }
 
     private static async Task<DataSamplesComments> GetCommentsAsync(IDataSourceContext context, ScalarTimeSeries series, IntervalTime interval)
     {
