@@ -111,7 +111,7 @@ namespace Lordetro.Em2s.Application.Web.API.Dat
 
                 this.logger.LogInformation(
                     TimeSeriesDataAdministrationResources.ComputeTimeSeriesStepStart,
-                    currentStep + 1, groups.Count,
+                    $"{currentStep + 1}/{groups.Count}",
                     timeSeriesIntervals.Min(t => t.StartTime),
                     timeSeriesIntervals.Max(t => t.EndTime)
                 );

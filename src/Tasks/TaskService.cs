@@ -23,6 +23,9 @@ internal class TaskService : ITaskService
     public async Task<IReadOnlyCollection<TaskInstanceDto>> GetTasksAsync(DateTime startTime, DateTime endTime,
         CancellationToken cancellationToken)
     {
+        // A missing bound arrives as default(DateTime); the start's already filters nothing, the end's takes the latest date.
+        if (endTime == default) endTime = DateTime.MaxValue;
+
         // Past runs come from history; their task ids are collected so that the in-memory runs of
         // the same tasks are not listed twice.
         var tasksHistories = await taskHistoryRepository.QueryTasksHistoriesAsync(new TasksHistoryQueryCriteria { StartTime = startTime, EndTime = endTime }, cancellationToken);

@@ -120,6 +120,18 @@ public class TaskTests : IClassFixture<TestHost>
     }
 
     [Fact]
+    public async Task Tasks_without_dates_list_the_ended_runs_beside_the_scheduled_ones()
+    {
+        var repository = host.Services.GetRequiredService<ITasksHistoryRepository>();
+        await Until(() => repository.QueryTasksHistoriesAsync(new TasksHistoryQueryCriteria()).Result.Any(h => h.TaskId == PurgeTaskId));
+
+        var tasks = await host.ClientFor(TestHost.Admin).GetFromJsonAsync<JsonArray>("api/em2s.platform/Task");
+
+        Assert.Contains(tasks, t => (Guid)t["taskId"] == PurgeTaskId && (int)t["status"] == (int)TaskInstanceStatus.Succeeded);
+        Assert.Contains(tasks, t => (Guid)t["taskId"] == PurgeTaskId && (int)t["status"] == (int)TaskInstanceStatus.Scheduled);
+    }
+
+    [Fact]
     public async Task The_purge_runs_at_start_and_removes_the_histories_older_than_the_retention()
     {
         var repository = host.Services.GetRequiredService<ITasksHistoryRepository>();
