@@ -68,9 +68,9 @@ public class HierarchyController : ControllerBase
             var nodeModels = hierarchyControllerService.GetNodes(criteria);
             return this.OkTyped(nodeModels);
         }
-        catch (HierarchyNotFoundException e)
+        catch (HierarchyNotFoundException)
         {
-            return NotFound(e.Message);
+            return NotFound();
         }
     }
 

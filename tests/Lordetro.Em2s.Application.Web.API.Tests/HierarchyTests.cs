@@ -101,7 +101,7 @@ public class HierarchyTests : IClassFixture<TestHost>
     }
 
     [Fact]
-    public async Task A_missing_hierarchy_name_gives_400_and_an_unknown_one_404_with_its_name()
+    public async Task A_missing_hierarchy_name_gives_400_and_an_unknown_one_404()
     {
         var client = host.ClientFor(TestHost.Admin);
 
@@ -110,7 +110,6 @@ public class HierarchyTests : IClassFixture<TestHost>
 
         Assert.Equal(HttpStatusCode.BadRequest, missing.StatusCode);
         Assert.Equal(HttpStatusCode.NotFound, unknown.StatusCode);
-        Assert.Equal("Hierarchy 'Nowhere' not found.", await unknown.Content.ReadAsStringAsync());
     }
 
     [Theory]

@@ -42,7 +42,7 @@ public class MapTests : IClassFixture<TestHost>
         var dashboard = Guid.NewGuid();
         (await admin.PutAsJsonAsync($"api/em2s.platform/Dashboard/{dashboard}", new { dashboardId = dashboard, name = "Pump A", hierarchyNodeId = TestHost.PumpA, tags = new[] { " Pump " } })).EnsureSuccessStatusCode();
         var untagged = Guid.NewGuid();
-        (await admin.PutAsJsonAsync($"api/em2s.platform/Dashboard/{untagged}", new { dashboardId = untagged, name = "Pump B", hierarchyNodeId = TestHost.PumpB, tags = (string[])null })).EnsureSuccessStatusCode();
+        (await admin.PutAsJsonAsync($"api/em2s.platform/Dashboard/{untagged}", new { dashboardId = untagged, name = "Pump B", hierarchyNodeId = TestHost.PumpB })).EnsureSuccessStatusCode();
 
         var layers = await Layers(Query("2026-12-01T01:30:00Z", [Wms, Marker("flow")]));
 

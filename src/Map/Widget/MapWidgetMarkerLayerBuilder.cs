@@ -84,7 +84,7 @@ internal class MapWidgetMarkerLayerBuilder : IMapWidgetLayerBuilder
         // trimmed and lower-cased, so " Pump" and "pump" share one key. Blank tags are dropped.
         // When several dashboards on one node share a tag, the first one returned wins.
         var mapDashboards = dashboards
-            .SelectMany(d => (d.Tags ?? []).Select(tag => (tag, d)))
+            .SelectMany(d => d.Tags.Select(tag => (tag, d)))
             .Where(tuple => !string.IsNullOrWhiteSpace(tuple.tag))
             .GroupBy(tuple => tuple.tag.Trim().ToLower())
             .ToDictionary(gtuple => gtuple.Key,

@@ -8,9 +8,9 @@ namespace Microsoft.Extensions.DependencyInjection
     {
         internal static IServiceCollection AddWorkspace(this IServiceCollection services)
         {
+            services.AddSingleton<IAnalyticViewRepository, InMemoryAnalyticViewRepository>();
             // Scoped, so each request gets its own instances.
             return services
-                .AddSingleton<IAnalyticViewRepository, InMemoryAnalyticViewRepository>()
                 .AddScoped<IAnalyticViewService, AnalyticViewService>()
                 .AddScoped<IHierarchySearchService, HierarchySearchService>();
         }
