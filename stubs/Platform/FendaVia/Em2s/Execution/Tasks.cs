@@ -25,18 +25,15 @@ public interface IAsyncTaskWorkflow : ITaskWorkflow
 
 public class ComputeResults
 {
-    public ComputeResults(TimeSeriesBase timeSeries, FiniteIntervalTime interval, int dataSampleCount)
+    public ComputeResults(TimeSeriesBase timeSeries, FiniteIntervalTime interval)
     {
         TimeSeries = timeSeries;
         Interval = interval;
-        DataSampleCount = dataSampleCount;
     }
 
     public TimeSeriesBase TimeSeries { get; }
 
     public FiniteIntervalTime Interval { get; }
-
-    public int DataSampleCount { get; }
 }
 
 public interface IComputeDispatcher : IDisposable

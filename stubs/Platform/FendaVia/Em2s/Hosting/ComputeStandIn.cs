@@ -81,7 +81,7 @@ public sealed class ComputeDispatcher : IComputeDispatcher
         series.SaveDataSamplesAsync(samples).GetAwaiter().GetResult();
         series.LastComputeTime = DateTime.UtcNow;
         logger?.LogInformation("Computed {Count} samples of {TimeSeries} from {Start} to {End}", samples.Count, series.Name, start, end);
-        return new ComputeResults(series, new FiniteIntervalTime(start, end), samples.Count);
+        return new ComputeResults(series, new FiniteIntervalTime(start, end));
     }
 }
 

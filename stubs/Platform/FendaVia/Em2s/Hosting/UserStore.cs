@@ -12,7 +12,7 @@ public class StoredUser
 
     public string Password { get; set; }
 
-    public User ToUser(IEnumerable<string> roles = null) => new()
+    public User ToUser() => new()
     {
         UserName = UserName,
         FirstName = FirstName,

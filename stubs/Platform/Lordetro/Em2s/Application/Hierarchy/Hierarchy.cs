@@ -61,11 +61,8 @@ public class NodeHierarchyExtractor : IHierarchyView
 
     public NodeHierarchyExtractor(Guid nodeId, Action<ICollection<Guid>> onExtracted)
     {
-        NodeId = nodeId;
         this.onExtracted = onExtracted;
     }
-
-    public Guid NodeId { get; }
 
     public void Extract(HierarchyNodeView node) => onExtracted(node.FlattenHierarchyNodeViews().Select(v => v.Id).Distinct().ToList());
 }

@@ -4,9 +4,6 @@ using Microsoft.Extensions.DependencyInjection;
 
 namespace Lordetro.Em2s.Application.OpenApi;
 
-/// <summary>A declared document, served by the host at /openapi/{Name}.json.</summary>
-public sealed record OpenApiDocumentRegistration(string Name, string Title);
-
 public class OpenApiOptions
 {
     private readonly IServiceCollection services;
@@ -17,7 +14,6 @@ public class OpenApiOptions
     public OpenApiOptions AddScopedOpenApiDocument<TModule>(string documentName, string title)
     {
         var assembly = typeof(TModule).Assembly;
-        services.AddSingleton(new OpenApiDocumentRegistration(documentName, title));
         services.AddOpenApi(documentName, options =>
         {
             options.ShouldInclude = description => description.GroupName == documentName

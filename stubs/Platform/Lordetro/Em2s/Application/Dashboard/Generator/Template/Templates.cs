@@ -24,28 +24,21 @@ public class WidgetGroupTemplate : RepeatableTemplateBase
     public List<Widgets.WidgetTemplateBase> Widgets { get; set; } = [];
 }
 
-public abstract class GridOptionsTemplateBase
+public class FitGridOptionsTemplate
 {
 }
 
-public class FitGridOptionsTemplate : GridOptionsTemplateBase
+public class FixedGridOptionsTemplate
 {
 }
 
-public class FixedGridOptionsTemplate : GridOptionsTemplateBase
-{
-    public int RowHeight { get; set; } = 50;
-}
-
-public class UserCustomGridOptionsTemplate : GridOptionsTemplateBase
+public class UserCustomGridOptionsTemplate
 {
 }
 
 public abstract class PageTemplateBase
 {
     public string Name { get; set; }
-
-    public GridOptionsTemplateBase GridOptions { get; set; }
 
     public List<WidgetGroupTemplate> WidgetGroups { get; set; } = [];
 }
