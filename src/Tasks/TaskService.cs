@@ -24,7 +24,7 @@ internal class TaskService : ITaskService
         CancellationToken cancellationToken)
     {
         // A missing bound arrives as default(DateTime); the start's already filters nothing, the end's takes the latest date.
-        if (endTime == default) endTime = DateTime.MaxValue;
+        endTime = endTime == default ? DateTime.MaxValue : endTime;
 
         // Past runs come from history; their task ids are collected so that the in-memory runs of
         // the same tasks are not listed twice.
