@@ -37,7 +37,7 @@ public class DashboardController : ControllerBase {
             return NotFound();
         }
 
-        if (dashboard.IsReadOnly) {
+        if (dashboard.IsReadOnly || !await authorizationChecker.CanAccessDashboardAsync(dashboard.HierarchyNodeId)) {
             return Forbid();
         }
 
@@ -111,7 +111,7 @@ public class DashboardController : ControllerBase {
             return NotFound();
         }
 
-        if (dashboard.IsReadOnly) {
+        if (dashboard.IsReadOnly || !await authorizationChecker.CanAccessDashboardAsync(dashboard.HierarchyNodeId)) {
             return Forbid();
         }
         
@@ -135,7 +135,7 @@ public class DashboardController : ControllerBase {
 
         var currentDashboard = await service.GetAsync(id, cancellationToken);
 
-        if (currentDashboard?.IsReadOnly ?? false) {
+        if (currentDashboard != null && (currentDashboard.IsReadOnly || !await authorizationChecker.CanAccessDashboardAsync(currentDashboard.HierarchyNodeId))) {
             return Forbid();
         }
 
@@ -157,7 +157,7 @@ public class DashboardController : ControllerBase {
             return NotFound();
         }
 
-        if (dashboard.IsReadOnly) {
+        if (dashboard.IsReadOnly || !await authorizationChecker.CanAccessDashboardAsync(dashboard.HierarchyNodeId)) {
             return Forbid();
         }
 
@@ -179,7 +179,7 @@ public class DashboardController : ControllerBase {
             return NotFound();
         }
 
-        if (dashboard.IsReadOnly) {
+        if (dashboard.IsReadOnly || !await authorizationChecker.CanAccessDashboardAsync(dashboard.HierarchyNodeId)) {
             return Forbid();
         }
 

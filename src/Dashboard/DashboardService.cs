@@ -134,7 +134,7 @@ namespace Lordetro.Em2s.Application.Web.API.Dashboard
             var result = await repository.GetAsync(query, cancellationToken);
             var dashboards = result as AquavizDashboard[] ?? result.ToArray();
             if (!dashboards?.Any() ?? true)
-                if (query.CreateIfNotExists)
+                if (query.CreateIfNotExists && (!query.HierarchyNodeId.HasValue || await authorizationChecker.CanAccessDashboardAsync(query.HierarchyNodeId.Value)))
                 {
                     var newDashboard = CreateDashboard(query);
                     var res = await repository.SaveAsync(newDashboard, cancellationToken);

@@ -157,13 +157,14 @@ public class UserManagementController : ControllerBase
         {
             return BadRequest("userId cannot be null or whitespace");
         }
-        // Any ApiException from the directory lookup is reported as 204, not only "not found".
+        // Only a 404 from the directory lookup becomes 204; any other ApiException still
+        // propagates to the caller.
         try
         {
             var user = await userManagementService.GetUserFromLdapAsync(userId);
             return Ok(user);
         }
-        catch (ApiException)
+        catch (ApiException e) when (e.StatusCode == 404)
         {
             return NoContent();
         }
@@ -249,9 +250,10 @@ public class UserManagementController : ControllerBase
     [Grant("ManageUser")]
     public async Task<ActionResult> Update([Required] User user)
     {
-        // The check uses the posted user object, so it judges the state being written rather than
-        // the stored one.
-        if (!await userManagementService.CanBeManagedByCurrentUser(user))
+        // The check judges both the stored user, loaded by user name, and the posted state being written.
+        User storedUser = await userManagementService.GetUserAsync(user.UserName);
+
+        if (!await userManagementService.CanBeManagedByCurrentUser(storedUser) || !await userManagementService.CanBeManagedByCurrentUser(user))
         {
             return Forbid();
         }

@@ -70,6 +70,11 @@ public class DashboardTests : IClassFixture<TestHost>
         Assert.Equal("daily", (string)created["attributes"]["report"]);
         Assert.Equal(["auto"], created["tags"].AsArray().Select(t => (string)t));
         Assert.Equal((string)created["dashboardId"], (string)Assert.Single(second)["dashboardId"]);
+
+        // A user who may not access the node creates nothing there.
+        var viewerQuery = new { hierarchyNodeId = TestHost.PumpA, customAttributes = new { report = "viewer" }, createIfNotExists = true };
+        Assert.Empty(await (await host.ClientFor(TestHost.Operator).PostAsJsonAsync($"{Route}/query", viewerQuery)).Content.ReadFromJsonAsync<JsonArray>());
+        Assert.Empty(await (await client.PostAsJsonAsync($"{Route}/query", viewerQuery with { createIfNotExists = false })).Content.ReadFromJsonAsync<JsonArray>());
     }
 
     [Fact]
@@ -100,6 +105,21 @@ public class DashboardTests : IClassFixture<TestHost>
         var supervisor = host.ClientFor(TestHost.Supervisor);
         Assert.Equal(HttpStatusCode.Forbidden, (await supervisor.PutAsJsonAsync($"{Route}/info", new { dashboardId = north, name = "Pump", hierarchyNodeId = TestHost.ValveC })).StatusCode);
         Assert.Equal(HttpStatusCode.Forbidden, (await supervisor.PutAsJsonAsync($"{Route}/{north}", Dashboard(north, "Pump", TestHost.ValveC))).StatusCode);
+
+        // A user who may edit but not access dashboards on the node locks, copies, changes and deletes none there.
+        var editor = (string)(await (await admin.PostAsJsonAsync("api/em2s.platform/profiles-management/profiles", new { displayName = "Editor", permissions = new[] { "DashboardEdition" } })).Content.ReadFromJsonAsync<JsonNode>())["id"];
+        await admin.PostAsJsonAsync("api/em2s.platform/UserManagement", new { user = new { userName = "ed", profiles = new[] { new { nodeId = TestHost.NorthPlant, profileName = editor } } }, password = "ed-pass" });
+        var ed = host.ClientFor("ed");
+        HttpResponseMessage[] refused =
+        [
+            await ed.PutAsJsonAsync($"{Route}/{north}/lock", true), await ed.PostAsJsonAsync($"{Route}/duplicate", north),
+            await ed.PutAsJsonAsync($"{Route}/info", new { dashboardId = north, name = "Mine", hierarchyNodeId = TestHost.PumpA }),
+            await ed.PutAsJsonAsync($"{Route}/{north}", Dashboard(north, "Mine", TestHost.PumpA)), await ed.DeleteAsync($"{Route}/{north}")
+        ];
+        Assert.All(refused, r => Assert.Equal(HttpStatusCode.Forbidden, r.StatusCode));
+        var kept = await admin.GetFromJsonAsync<JsonNode>($"{Route}/{north}");
+        Assert.Equal(("Pump", false), ((string)kept["name"], (bool)kept["isLocked"]));
+        Assert.DoesNotContain(await admin.GetFromJsonAsync<JsonArray>($"{Route}/hierarchy/{TestHost.PumpA}"), d => (string)d["name"] == "Copy of Pump");
     }
 
     [Fact]

@@ -24,8 +24,8 @@ public class UserManagementService : IUserManagementService
     }
 
     /// <summary>
-    /// An administrator manages everyone. Another user manages a user (as given and as stored) who has no platform role
-    /// that the caller lacks and whose every profile the caller holds on the profile's node or one of its ancestors.
+    /// An administrator manages everyone. Another user manages the given user if that user has no platform role that the
+    /// caller lacks and the caller holds each of that user's profiles on the profile's node or one of its ancestors.
     /// </summary>
     public async Task<bool> CanBeManagedByCurrentUser(User user)
     {
@@ -36,9 +36,8 @@ public class UserManagementService : IUserManagementService
         }
 
         var callerRoles = userStore.Find(info.UserName)?.Roles ?? PlatformRoles.None;
-        return new[] { user, userStore.Find(user.UserName)?.ToUser() }.Where(u => u != null).All(u =>
-            (u.Roles & ~callerRoles) == PlatformRoles.None
-            && (u.Profiles ?? []).All(p => infoProvider.GetUserEntityProfiles(new SecurableHierarchyNode(p.NodeId), info).Any(held => string.Equals(held.Name, p.ProfileName, StringComparison.OrdinalIgnoreCase))));
+        return (user.Roles & ~callerRoles) == PlatformRoles.None
+            && (user.Profiles ?? []).All(p => infoProvider.GetUserEntityProfiles(new SecurableHierarchyNode(p.NodeId), info).Any(held => string.Equals(held.Name, p.ProfileName, StringComparison.OrdinalIgnoreCase)));
     }
 
     public Task AddAsync(User user, string password)
