@@ -62,9 +62,9 @@ internal class AcquisitionTaskWorkflow
     private DataConnectorAcquisitionOptions CreateDataConnectorAcquisitionOptions(
         ITaskExecutionContext context)
     {
-        // Overall range spans every series; Min returns null if any series leaves its start open.
+        // Overall range spans every series; the start is null (open) if any series leaves its start open.
         // For starts 08:00 and 09:00 and ends 10:00 and 12:00 the range is 08:00 to 12:00.
-        DateTime? startTime = options.TimeSeries.Min(ts => ts.StartTime);
+        DateTime? startTime = options.TimeSeries.Any(ts => ts.StartTime == null) ? null : options.TimeSeries.Min(ts => ts.StartTime);
         DateTime endTime = options.TimeSeries.Max(ts => ts.EndTime);
 
         DataConnectorAcquisitionOptions dataConnectorAcquisitionOptions =

@@ -5,7 +5,7 @@ using System.Linq.Expressions;
 namespace Lordetro.Em2s.Application.Web.API.Dat
 {
     /// <summary>
-    /// Audit log category and action for reacquisition and recomputation; the names come from
+    /// Audit log category and action for deletion, reacquisition and recomputation; the names come from
     /// nameof, so renaming a field changes the stored identifier.
     /// </summary>
     internal static class DataAdministrationAuditLogDefinitions

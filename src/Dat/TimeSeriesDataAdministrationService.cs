@@ -121,8 +121,7 @@ namespace Lordetro.Em2s.Application.Web.API.Dat
         }
 
         /// <summary>
-        /// A start date is required. EndTime is read with .Value when series are added, so an
-        /// acquisition that reaches that step with a null EndTime throws; AcquireAndComputeAsync
+        /// A start date is required. A null EndTime acquires up to now; AcquireAndComputeAsync
         /// always fills it.
         /// </summary>
         public async Task<TimeSeriesDataAdministrationResult> AcquireAsync(ActionQuery query)
@@ -165,7 +164,7 @@ namespace Lordetro.Em2s.Application.Web.API.Dat
             // added to the options; they still count in the TimeSeriesCount metadata.
             acquierableTimeSeries.Where(t => t.Source is IDataConnectorTimeSeriesSource).ForEach(ts =>
             {
-                timeSeriesAquisitionOptions.TimeSeries.Add(new TimeSeriesAcquisitionTimeSeriesInterval(ts, query.StartTime, query.EndTime.Value));
+                timeSeriesAquisitionOptions.TimeSeries.Add(new TimeSeriesAcquisitionTimeSeriesInterval(ts, query.StartTime, query.EndTime ?? DateTimeHelper.RoundToSeconds(DateTime.UtcNow)));
             });
 
             var workflow = new AcquisitionTaskWorkflow(timeSeriesAquisitionOptions, serviceProvider);

@@ -13,8 +13,16 @@ internal class TimeSeriesDataAdministrationServiceAuditLogDecorator : ITimeSerie
         this.timeSeriesDataAdministrationServiceImplementation = timeSeriesDataAdministrationServiceImplementation;
     }
 
-    public Task<TimeSeriesDataAdministrationResult> DeleteTimeSeriesDataAsync(ActionQuery query) {
-        return timeSeriesDataAdministrationServiceImplementation.DeleteTimeSeriesDataAsync(query);
+    public async Task<TimeSeriesDataAdministrationResult> DeleteTimeSeriesDataAsync(ActionQuery query) {
+        TimeSeriesDataAdministrationResult deletedData =
+            await timeSeriesDataAdministrationServiceImplementation.DeleteTimeSeriesDataAsync(query);
+
+        if (deletedData.TaskInstanceStates.Any()) {
+            IEnumerable<string> entitiesIds = query.Entities.Select(x => x.ToString()).Distinct();
+            await auditLogService.LogForCurrentUserAsync(DataAdministrationAuditLogDefinitions.DataReacquisitionAndRecomputationAction, entitiesIds.Count(), query.StartTime, query.EndTime, string.Join(", ", entitiesIds));
+        }
+
+        return deletedData;
     }
 
     public Task<DataAdminTimeSeriesInfo[]> GetTimeSeriesAsync(Guid entityId) {

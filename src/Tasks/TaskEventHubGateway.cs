@@ -104,8 +104,8 @@ internal class TaskEventHubGateway : IInternalEventHandler<ITaskCreated>,
             // lookup for each connected user.
             if (!await CanUserSeeEventAsync(taskEvent, user))
                 continue;
-            // Messages are addressed by identity name, the same key TaskHub uses for its
-            // connected-user map.
+            // Messages are addressed by identity name, so they reach every open connection of the
+            // user, which TaskHub lists once.
             IClientProxy connection = taskHub.Clients.User(user.Identity.Name);
 
             // Event types matching neither case are checked but never sent.
@@ -145,7 +145,7 @@ internal class TaskEventHubGateway : IInternalEventHandler<ITaskCreated>,
         // Non-administrators see an event only when its metadata lists entity ids; without that
         // key, or with another value type, it is hidden.
         if (task.Metadata.TryGetValue("EntityIdsKey", out var metadataValue) 
-            && metadataValue.Value is IReadOnlyCollection<Guid> entityIds)
+            && metadataValue?.Value is IReadOnlyCollection<Guid> entityIds)
         {
             foreach (Guid entityId in entityIds)
             {

@@ -10,8 +10,8 @@ namespace Lordetro.Em2s.Application.Web.API.Tasks;
 internal sealed class TaskHub : Hub<ITaskHubClient>
 {
     /// <summary>
-    /// Static so that the gateway, which has no hub instance, can read it; keyed by identity name,
-    /// one entry per user.
+    /// Static so that the gateway, which has no hub instance, can read it; keyed by connection id,
+    /// one entry per open connection.
     /// </summary>
     private static readonly ConcurrentDictionary<string, ClaimsPrincipal> ConnectedUsersValue = new();
 
@@ -19,15 +19,15 @@ internal sealed class TaskHub : Hub<ITaskHubClient>
     /// Gets the collection of connected users.
     /// </summary>
     /// <returns>Gets a collection of connected users.</returns>
-    public static IReadOnlyCollection<ClaimsPrincipal> GetConnectedUsers() => ConnectedUsersValue.Values.ToArray();
+    public static IReadOnlyCollection<ClaimsPrincipal> GetConnectedUsers() => ConnectedUsersValue.Values.DistinctBy(user => user.Identity!.Name).ToArray();
 
     /// <inheritdoc />
     public override Task OnConnectedAsync()
     {
-        // Connections without a name are not tracked and so never get events; a second connection
-        // by the same user replaces the stored principal.
+        // Connections without a name are not tracked and so never get events; a user with several
+        // connections is listed once.
         if (!string.IsNullOrWhiteSpace(Context.User?.Identity?.Name))
-            ConnectedUsersValue[Context.User!.Identity!.Name!] = Context.User;
+            ConnectedUsersValue[Context.ConnectionId] = Context.User;
         return base.OnConnectedAsync();
     }
 
@@ -35,7 +35,7 @@ internal sealed class TaskHub : Hub<ITaskHubClient>
     public override Task OnDisconnectedAsync(Exception exception)
     {
         if (!string.IsNullOrWhiteSpace(Context.User?.Identity?.Name))
-            ConnectedUsersValue.TryRemove(Context.User!.Identity!.Name!, out _);
+            ConnectedUsersValue.TryRemove(Context.ConnectionId, out _);
         return base.OnDisconnectedAsync(exception);
     }
 }

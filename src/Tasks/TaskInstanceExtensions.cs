@@ -54,14 +54,14 @@ internal static class TaskInstanceExtensions
                 default:
                     // Collections are flattened to one string, e.g. two ids become "id1 ,id2", so
                     // the filter can read them from a single attribute.
-                    if (taskMetaDataAttribute.Value is ICollection collection)
+                    if (taskMetaDataAttribute?.Value is ICollection collection)
                     {
-                        var stringValue = string.Join(EntityIdsSeparator, (from object? val in collection select val.ToString()).ToList());
+                        var stringValue = string.Join(EntityIdsSeparator, (from object? val in collection select val?.ToString()).ToList());
                         taskInstance.TaskAttributes[key] = new TaskAttributeDto { Label = (string)taskMetaDataAttribute.Label, Value = stringValue };
                     }
                     else
                     {
-                        taskInstance.TaskAttributes[key] = new TaskAttributeDto { Label = (string)taskMetaDataAttribute.Label, Value = taskMetaDataAttribute.Value?.ToString() };
+                        taskInstance.TaskAttributes[key] = new TaskAttributeDto { Label = (string)taskMetaDataAttribute?.Label, Value = taskMetaDataAttribute?.Value?.ToString() };
                     }
 
                     break;

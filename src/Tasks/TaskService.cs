@@ -26,16 +26,16 @@ internal class TaskService : ITaskService
         // A missing bound arrives as default(DateTime); the start's already filters nothing, the end's takes the latest date.
         endTime = endTime == default ? DateTime.MaxValue : endTime;
 
-        // Past runs come from history; their task ids are collected so that the in-memory runs of
-        // the same tasks are not listed twice.
+        // Past runs come from history; their ids are collected so that the same runs, still held in
+        // memory, are not listed twice.
         var tasksHistories = await taskHistoryRepository.QueryTasksHistoriesAsync(new TasksHistoryQueryCriteria { StartTime = startTime, EndTime = endTime }, cancellationToken);
-        var taskHistoryIds = new HashSet<Guid>();
+        var taskHistoryIds = new HashSet<int>();
 
         var taskInstanceClients = new TaskInstanceDto[tasksHistories.Count];
         for (var i = 0; i < tasksHistories.Count; i++)
         {
             var taskHistory = tasksHistories.ElementAt(i);
-            taskHistoryIds.Add(taskHistory.TaskId);
+            taskHistoryIds.Add(taskHistory.Id);
             var metadata =
                 taskHistory.Metadata?.ToDictionary(md => md.Key, md => new TaskMetaDataAttribute(LocalizableString.FromString(md.Value.Label), md.Value.Value));
             taskInstanceClients[i] = ToTaskInstanceClient(taskHistory, metadata);
@@ -85,7 +85,7 @@ internal class TaskService : ITaskService
     }
 
     private static IEnumerable<TaskInstanceDto> CreateTaskInstanceClients(IEnumerable<TaskDefinition> taskDefinitions,
-        DateTime refTime, TimeZoneInfo timeZoneInfo, HashSet<Guid> historizedTaskIds)
+        DateTime refTime, TimeZoneInfo timeZoneInfo, HashSet<int> historizedInstanceIds)
     {
         foreach (var taskDefinition in taskDefinitions)
         {
@@ -102,14 +102,11 @@ internal class TaskService : ITaskService
                 }.FillMetadataProperties(taskDefinition.Name, taskDefinition.MetadataAttributes);
             }
 
-            // Live runs are listed only for tasks with no history in the range, otherwise the same
+            // Live runs are listed only when they have no history in the range, otherwise the same
             // run would appear from both sources.
-            if (!historizedTaskIds.Contains(taskDefinition.UniqueId))
+            foreach (var taskInstance in taskDefinition.Instances.Where(i => !historizedInstanceIds.Contains(i.Id)))
             {
-                foreach (var taskInstance in taskDefinition.Instances)
-                {
-                    yield return ToTaskInstanceClient(taskInstance, taskDefinition.MetadataAttributes);
-                }
+                yield return ToTaskInstanceClient(taskInstance, taskDefinition.MetadataAttributes);
             }
         }
     }

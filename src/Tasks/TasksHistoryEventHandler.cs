@@ -29,7 +29,7 @@ internal class TasksHistoryEventHandler : IInternalEventHandler<ITaskCompleted>
             EndTime = context.Event.EndTime,
             Duration = context.Event.Duration,
             Status = context.Event.Status,
-            Metadata = context.Event.Metadata?.ToDictionary(md => md.Key, md => new TaskHistoryMetaData(md.Value.Label, md.Value.Value)),
+            Metadata = context.Event.Metadata?.ToDictionary(md => md.Key, md => new TaskHistoryMetaData(md.Value?.Label, md.Value?.Value)),
             Logs = context.Event.Logs
         };
 

@@ -76,8 +76,9 @@ public class DataAdministrationTests : IClassFixture<TestHost>
     }
 
     [Fact]
-    public async Task Delete_removes_the_samples_of_the_period_or_all_of_them()
+    public async Task Delete_removes_the_samples_of_the_period_or_all_of_them_and_is_audited()
     {
+        var audited = (await host.AuditAsync()).Count;
         var period = await host.AsUser(TestHost.Supervisor, s => s.DeleteTimeSeriesDataAsync(DataAdministration.Query(TestHost.NorthPlant, Day.AddHours(1), Day.AddHours(2), TestHost.PumpAPressure)));
         Assert.Equal(TaskInstanceStatus.Succeeded, (await host.EndedAsync(period.TaskInstanceStates.Single().Id)).Status);
         Assert.Equal([Day], (await host.SamplesAsync(TestHost.PumpAPressure, Day, Day.AddDays(1))).Select(s => s.Time));
@@ -87,6 +88,7 @@ public class DataAdministrationTests : IClassFixture<TestHost>
         var result = await host.AsUser(TestHost.Supervisor, s => s.DeleteTimeSeriesDataAsync(all));
         await host.EndedAsync(result.TaskInstanceStates.Single().Id);
         Assert.Empty(await host.SamplesAsync(TestHost.PumpAPressure, DateTime.MinValue, DateTime.MaxValue));
+        Assert.Equal(audited + 2, (await host.AuditAsync()).Count);
     }
 
     [Fact]

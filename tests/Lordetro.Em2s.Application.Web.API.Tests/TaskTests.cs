@@ -37,8 +37,8 @@ public class TaskTests : IClassFixture<TestHost>
     private async Task<int> DeleteAsync(string user, Guid node, Guid series) =>
         (await host.AsUser(user, s => s.DeleteTimeSeriesDataAsync(DataAdministration.Query(node, Day.AddDays(1), null, series)))).TaskInstanceStates.Single().Id;
 
-    private ITaskInstance Run(LocalizableString name, Func<ITaskExecutionContext, ITaskWorkflow> factory) =>
-        host.Services.GetRequiredService<IRuntimeScheduler>().Run(host.Services.GetRequiredService<IExecutionContext>(), name, factory, new ManualTaskOptions(true));
+    private ITaskInstance Run(LocalizableString name, Func<ITaskExecutionContext, ITaskWorkflow> factory, ManualTaskOptions options = null) =>
+        host.Services.GetRequiredService<IRuntimeScheduler>().Run(host.Services.GetRequiredService<IExecutionContext>(), name, factory, options ?? new ManualTaskOptions(true));
 
     [Fact]
     public async Task Tasks_list_the_ended_scheduled_and_running_tasks_the_user_may_see()
@@ -49,10 +49,15 @@ public class TaskTests : IClassFixture<TestHost>
         await host.EndedAsync(north);
         await host.EndedAsync(south);
         var release = new ManualResetEventSlim();
-        var running = Run(LocalizableString.FromString("Held"), _ => new HeldWorkflow(release));
+        var options = new ManualTaskOptions(true);
+        options.MetadataAttributes["Note"] = null;
+        options.AddMetadataAttribute("Ids", new object[] { null, "a" });
+        var running = Run(LocalizableString.FromString("Held"), _ => new HeldWorkflow(release), options);
         try
         {
             await Until(() => running.Status == TaskInstanceStatus.Running);
+            // An earlier run of the same task, in history, leaves the current run listed.
+            await host.Services.GetRequiredService<ITasksHistoryRepository>().SaveTaskHistoryAsync(new TaskHistory { Id = -3, TaskId = running.Task.UniqueId, Name = "Held", StartTime = since, EndTime = since, Status = TaskInstanceStatus.Succeeded });
             async Task<JsonArray> Tasks(string user, DateTime end) =>
                 await host.ClientFor(user).GetFromJsonAsync<JsonArray>($"api/em2s.platform/Task?startTime={since:O}&endTime={end:O}");
 
@@ -64,7 +69,8 @@ public class TaskTests : IClassFixture<TestHost>
             Assert.Equal(((int)TaskInstanceStatus.Succeeded, "Delete", TestHost.Supervisor), ((int)ended["status"], (string)ended["name"], (string)ended["launcher"]));
             Assert.Null(ended["taskAttributes"]["PeriodEndTime"]["value"]);
             Assert.Contains(admin, t => (int)t["id"] == south);
-            Assert.Contains(admin, t => (int)t["id"] == running.Id && (int)t["status"] == (int)TaskInstanceStatus.Running);
+            var held = admin.Single(t => (int)t["id"] == running.Id);
+            Assert.Equal(((int)TaskInstanceStatus.Running, " ,a", null), ((int)held["status"], (string)held["taskAttributes"]["Ids"]["value"], (string)held["taskAttributes"]["Note"]["value"]));
             Assert.Contains(admin, t => (Guid)t["taskId"] == PurgeTaskId && (int)t["status"] == (int)TaskInstanceStatus.Scheduled && (DateTime)t["startTime"] > DateTime.UtcNow);
             Assert.Equal([north], supervisor.Select(t => (int)t["id"]));
             Assert.DoesNotContain(beforeTheEnds, t => (int)t["id"] == north);
@@ -87,6 +93,10 @@ public class TaskTests : IClassFixture<TestHost>
             {
                 connections[user] = await ConnectAsync(user);
             }
+
+            // A second connection of the same user, closed, leaves the first one receiving the events.
+            await (await ConnectAsync(TestHost.Admin)).Item1.DisposeAsync();
+            await Task.Delay(500);
 
             List<(string Method, JsonElement Payload)> Received(string user)
             {
