@@ -24,6 +24,10 @@ public abstract class YamlTemplateProviderBase<TTemplate, TTemplateFileProvider>
     /// never cleared.
     /// </summary>
     private bool isCacheValid;
+    /// <summary>
+    /// Raised by the change callback, so a load that a change overlapped leaves the cache invalid.
+    /// </summary>
+    private int cacheVersion;
     private List<TTemplate?> templatesCache = default!;
 
     /// <summary>
@@ -48,6 +52,7 @@ public abstract class YamlTemplateProviderBase<TTemplate, TTemplateFileProvider>
                                                        {
                                                            Logger.LogInformation("Yaml {TemplateType} cache have been invalidated.", typeof(TTemplate));
                                                            isCacheValid = false;
+                                                           Interlocked.Increment(ref cacheVersion);
                                                        });
     }
 
@@ -98,6 +103,7 @@ public abstract class YamlTemplateProviderBase<TTemplate, TTemplateFileProvider>
             return;
         }
 
+        var loadedVersion = Volatile.Read(ref cacheVersion);
         // Only the root of each provider is listed; subfolders are not searched.
         var yamlTemplateFiles = fileProviders.GetDirectoryContents("/").Where(IsYamlFileExtension);
 
@@ -128,9 +134,9 @@ public abstract class YamlTemplateProviderBase<TTemplate, TTemplateFileProvider>
         }
 
         // The new list is assigned before the flag is set, so a reader never sees the flag set
-        // with the old list.
+        // with the old list; a change during the load keeps the flag cleared.
         this.templatesCache = templates;
-        isCacheValid = true;
+        isCacheValid = loadedVersion == Volatile.Read(ref cacheVersion);
     }
 
 

@@ -128,8 +128,8 @@ public class MenuItemModel
 		}
 		if (!String.IsNullOrWhiteSpace(Roles))
 		{
-			// Roles are split on the same separators but empty pieces are kept.
-			builder.WithRoles(Roles.Split(new[] { ',', ';' }));
+			// Roles are split on the same separators, and empty pieces are dropped too.
+			builder.WithRoles(Roles.Split(new[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries));
 		}
 		// An entry with a blank id gets no explicit id.
 		if (!String.IsNullOrWhiteSpace(Id))

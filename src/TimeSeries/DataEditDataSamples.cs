@@ -36,12 +36,12 @@ public class DataEditDataSamples<TValue>
         foreach (var dataSample in dataSamples)
         {
             DisplayDataSampleComments comment = null;
-            // At most one comment is attached per sample: the first comment not later than the
-            // sample's time. Example: comments at 10:00 and 10:05 with samples at 10:10 and 10:20
-            // give 10:00 to the first sample and 10:05 to the second.
-            if (commentsList.Count > 0 && commentsList[0].Item1 <= dataSample.Time)
+            // Every comment not later than the sample's time and not yet attached goes to this sample,
+            // joined by "; ". Example: comments at 10:00 and 10:05 with samples at 10:10 and 10:20
+            // both go to the first sample.
+            while (commentsList.Count > 0 && commentsList[0].Item1 <= dataSample.Time)
             {
-                comment = DisplayDataSampleComments.From(commentsList[0].Item2);
+                comment = DisplayDataSampleComments.From(comment == null ? commentsList[0].Item2 : comment.Message + "; " + commentsList[0].Item2);
                 commentsList.RemoveAt(0);
             }
 

@@ -369,7 +369,6 @@ public class DataEditService : IDataEditService
                 // Flushed per series, so each published event carries only the compute results of
                 // its own series.
                 var computeResults = computeDispatcher.Flush();
-                computeDispatcher.Dispose();
 
                 savedDataSampleResults.Add((TimeSeries: timeSeries, SavedDataSamples: savedDataSamples, ComputeResults: computeResults));
 
@@ -389,8 +388,8 @@ public class DataEditService : IDataEditService
         stopwatch.Stop();
         this.logger.LogInformation("Scalar data save executed in {DurationInMs} ms", stopwatch.ElapsedMilliseconds);
 
-        // Holds the result of the last series that had samples to save; empty when none did.
-        return savedDataSamples ?? new List<SavedDataSample<double>>();
+        // Holds the saved samples of every series that had samples to save; empty when none did.
+        return savedDataSampleResults.SelectMany(r => r.SavedDataSamples).ToList();
     }
 
     /// <summary>

@@ -49,8 +49,8 @@ internal class DataEditServiceAuditlogDecorator : IDataEditService
             var manualSamplesCount = sample.Data.Count(x => x.IsUserInput);
             if (manualSamplesCount > 0)
             {
-                // The same series may be added twice if it appears in several entries, so the
-                // series count in the log can exceed the distinct ids listed.
+                // The same series may be added twice if it appears in several entries; the log
+                // counts and lists the distinct ids.
                 manualSaveTimeSerieGuids.Add(sample.DataSource.TimeSeriesId);
                 manualEnterSampleCount += manualSamplesCount;
             }
@@ -58,20 +58,20 @@ internal class DataEditServiceAuditlogDecorator : IDataEditService
             var validatedSamples = sample.Data.Count(x => x.ValidityStatus == DataSampleValidityStatus.Validated || x.ValidityStatus == DataSampleValidityStatus.ValidPresumed || x.ValidityStatus == DataSampleValidityStatus.ValidConfirmed);
             if (validatedSamples > 0)
             {
-                // Only the first entry per series contributes its count; later entries for the
-                // same series add no validated samples.
+                // Every entry contributes its count; a series is listed once.
                 if (!validatedTimeSeriesGuids.Contains(sample.DataSource.TimeSeriesId))
                 {
                     validatedTimeSeriesGuids.Add(sample.DataSource.TimeSeriesId);
-                    validatedDataSampleCount += validatedSamples;
                 }
+
+                validatedDataSampleCount += validatedSamples;
             }
         }
 
         // At most two log entries per save, and none when no sample is user input or validated.
         if (manualSaveTimeSerieGuids.Any())
         {
-            await auditLogService.LogForCurrentUserAsync(TimeSeriesAuditLogDefinitions.ManualDataSampleEntered, manualEnterSampleCount, manualSaveTimeSerieGuids.Count, startTime, endTime, string.Join(", ", manualSaveTimeSerieGuids.Distinct()));
+            await auditLogService.LogForCurrentUserAsync(TimeSeriesAuditLogDefinitions.ManualDataSampleEntered, manualEnterSampleCount, manualSaveTimeSerieGuids.Distinct().Count(), startTime, endTime, string.Join(", ", manualSaveTimeSerieGuids.Distinct()));
         }
 
         if (validatedTimeSeriesGuids.Any())

@@ -435,13 +435,13 @@ namespace Lordetro.Em2s.Application.Web.API.TimeSeries
             // Applying comments
             foreach (DisplayFormatedDataSample<double> d in result.Data)
             {
-                // Comments are used up from the front of the simplified list. The first remaining
+                // Comments are used up from the front of the simplified list. Each remaining
                 // comment goes to the first sample whose time is at or after its own, and is then
-                // removed. A sample takes at most one comment per pass, and each comment lands on
-                // at most one sample.
-                if (simplified.Count >= 1 && simplified[0].Time <= d.FormatedData.Time)
+                // removed. A sample takes all such comments, joined by "; ", and each comment lands
+                // on at most one sample.
+                while (simplified.Count >= 1 && simplified[0].Time <= d.FormatedData.Time)
                 {
-                    d.WithComment(DisplayDataSampleComments.From(simplified[0].Message));
+                    d.WithComment(DisplayDataSampleComments.From(d.Comment == null ? simplified[0].Message : d.Comment.Message + "; " + simplified[0].Message));
                     simplified.RemoveAt(0);
                 }
             }

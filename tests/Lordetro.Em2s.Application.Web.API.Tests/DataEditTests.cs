@@ -57,6 +57,10 @@ public class DataEditTests : IClassFixture<TestHost>
         var service = scope.SignedIn(TestHost.Supervisor).GetRequiredService<IDataEditService>();
         var flow = TimeSeriesTestData.Source(TestHost.PumpBFlow);
         var pressure = TimeSeriesTestData.Source(TestHost.PumpAPressure);
+        var comments = app.Services.GetRequiredService<IDataSamplesCommentManager>();
+        var pressureSeries = (TimeSeriesBase<double>)app.Services.GetRequiredService<IEntityStore>().GetEntity(TestHost.PumpAPressure);
+        await comments.AddAsync(null, pressureSeries, new DataSamplesCommentCreation("Default", "Seal", [Start.AddMinutes(20)]));
+        await comments.AddAsync(null, pressureSeries, new DataSamplesCommentCreation("Default", "Leak", [Start.AddMinutes(40)]));
 
         var before = await service.GetScalarDataSamplesAsync(TimeSeriesTestData.Query(flow, pressure));
         var saved = await service.SaveScalarDataSamplesAsync(Start, Start.AddHours(10),
@@ -68,7 +72,9 @@ public class DataEditTests : IClassFixture<TestHost>
 
         Assert.All(before, r => Assert.False(r.TimeSeriesInformation.IsReadonly));
         Assert.Equal(8.5, before[0].Data[1].Value);
-        var savedSample = Assert.Single(saved);
+        Assert.Equal(("Seal; Leak", null), (before[1].Data[1].Comment?.Message, before[1].Data[2].Comment));
+        Assert.Equal([Start.AddHours(1), Start.AddHours(3)], saved.Select(s => s.Time));
+        var savedSample = saved[1];
         Assert.Equal((Start.AddHours(3), DataSampleStatus.Raw, "UserInput"), (savedSample.Time, savedSample.Status, savedSample.Tags.Single().Name));
         var edited = after[0].Data[1];
         Assert.Equal((10.0, DataSampleValidityStatus.ManuallyValidated, "Recalibrated"), (edited.Value, edited.ValidityStatus, edited.Comment.Message));

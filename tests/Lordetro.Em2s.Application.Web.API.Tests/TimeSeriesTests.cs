@@ -42,6 +42,9 @@ public class TimeSeriesTests : IClassFixture<TestHost>
     {
         using var scope = host.Services.CreateScope();
         var service = scope.SignedIn(TestHost.Supervisor).GetRequiredService<ITimeSeriesService>();
+        var comments = host.Services.GetRequiredService<IDataSamplesCommentManager>();
+        await comments.AddAsync(null, host.Series(TestHost.PumpBFlow), new DataSamplesCommentCreation("Default", "Seal", [Start.AddMinutes(80)]));
+        await comments.AddAsync(null, host.Series(TestHost.PumpBFlow), new DataSamplesCommentCreation("Default", "Leak", [Start.AddMinutes(100)]));
 
         var results = await service.GetScalarDoubleDataSamplesAsync(TimeSeriesTestData.Query(TimeSeriesTestData.Source(TestHost.PumpAFlow), TimeSeriesTestData.Source(TestHost.PumpBFlow)), default);
         var instant = await service.GetScalarDoubleDataSampleAsync(new()
@@ -60,6 +63,7 @@ public class TimeSeriesTests : IClassFixture<TestHost>
         Assert.Equal(DataSampleValidityStatus.NoCheck, results[0].Data[0].ValidityStatus);
         Assert.Equal("Filter cleaned", results[0].Data[1].Comment.Message);
         Assert.Equal(4, results[1].Data.Length);
+        Assert.Equal(("Seal; Leak", null), (results[1].Data[2].Comment?.Message, results[1].Data[3].Comment));
         Assert.Equal(Start.AddHours(1), instant[0].Data.FormatedData.Time);
         Assert.Equal("Filter cleaned", instant[0].Data.Comment.Message);
         Assert.Equal(6, page.TotalElements);
