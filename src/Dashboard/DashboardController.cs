@@ -86,8 +86,8 @@ public class DashboardController : ControllerBase {
             return ValidationProblem();
         }
 
-        var dashboard = await service.GetAsync(query, cancellationToken);
-        return this.OkTyped<IEnumerable<AquavizDashboard>>(dashboard);
+        var dashboards = await service.GetAsync(query, cancellationToken);
+        return this.OkTyped<IEnumerable<AquavizDashboard>>(dashboards);
     }
 
     [HttpGet("hierarchy/{hierarchyNodeId:Guid}")]

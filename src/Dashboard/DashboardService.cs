@@ -91,15 +91,15 @@ namespace Lordetro.Em2s.Application.Web.API.Dashboard
 
             contextAttributes.Add(HierarchyEntityType, node.GetType().Name);
 
-            DashboardGenerationContext template = new GenerationContextBuilder<DashboardGenerationContext>()
+            DashboardGenerationContext generationContext = new GenerationContextBuilder<DashboardGenerationContext>()
                 .WithEntityInstance(entityToGenerate)
                 .WithAttributes(contextAttributes)
                 .WithServiceProvider(serviceProvider)
                 .Build();
-            template.SetHierarchyNodeId(command.HierarchyNodeId);
+            generationContext.SetHierarchyNodeId(command.HierarchyNodeId);
             return dashboardGenerator is null
                 ? null
-                : await dashboardGenerator.GenerateAsync(template).ConfigureAwait(false);
+                : await dashboardGenerator.GenerateAsync(generationContext).ConfigureAwait(false);
         }
 
         public async Task<AquavizDashboard> GetAsync(Guid id, CancellationToken cancellationToken = default)
@@ -141,20 +141,20 @@ namespace Lordetro.Em2s.Application.Web.API.Dashboard
                     dashboards = new[] { res };
                 }
 
-            IEnumerable<AquavizDashboard> dashboards1 = dashboards;
+            IEnumerable<AquavizDashboard> filteredDashboards = dashboards;
 
             if (!string.IsNullOrWhiteSpace(query.Tag))
             {
                 var queryTag = query.Tag.Trim();
-                dashboards1 = dashboards1.Where(d => d.Tags?.Any(tag => tag.Trim().Equals(queryTag, StringComparison.OrdinalIgnoreCase)) == true);
+                filteredDashboards = filteredDashboards.Where(d => d.Tags?.Any(tag => tag.Trim().Equals(queryTag, StringComparison.OrdinalIgnoreCase)) == true);
             }
 
             if (!query.HierarchyNodeId.HasValue)
-                return dashboards1;
+                return filteredDashboards;
 
             var nodes = GetDescendantHierarchyNodeIds(query.HierarchyNodeId.Value);
 
-            var accessibleDashboards = dashboards1
+            var accessibleDashboards = filteredDashboards
                 .Join(nodes, r => r.HierarchyNodeId, ni => ni, (r, _) => r)
                 .OrderBy(d => d.Name);
 
@@ -191,9 +191,7 @@ namespace Lordetro.Em2s.Application.Web.API.Dashboard
                 result.Attributes.Remove(LockedByAttribute);
             }
 
-            result = await repository.SaveAsync(result, cancellationToken).ConfigureAwait(false);
-
-            return result;
+            return await repository.SaveAsync(result, cancellationToken).ConfigureAwait(false);
         }
 
         public Task<AquavizDashboard> SaveAsync(AquavizDashboard dashboard, CancellationToken cancellationToken = default)

@@ -33,8 +33,7 @@ internal static class EntityBaseExtensions
     internal static TimeSeriesBase? GetTimeSeriesByPropertyName(this EntityBase entity, IEntityStore entityStore,
         string timeSeriesPropertyName, bool throwIfNotFound = false)
     {
-        var entities = entityStore.Entities;
-        return GetTimeSeriesByPropertyName(entity, entities, timeSeriesPropertyName, throwIfNotFound);
+        return GetTimeSeriesByPropertyName(entity, entityStore.Entities, timeSeriesPropertyName, throwIfNotFound);
     }
 
     /// <summary>

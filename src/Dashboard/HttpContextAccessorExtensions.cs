@@ -1,3 +1,4 @@
+using System.Security.Claims;
 using Microsoft.AspNetCore.Http;
 
 namespace Lordetro.Em2s.Application.Web.API.Dashboard;
@@ -10,12 +11,12 @@ internal static class HttpContextAccessorExtensions
     /// </summary>
     internal static string? GetUserName(this IHttpContextAccessor httpContextAccessor)
     {
-        string? userId = httpContextAccessor.HttpContext!.User.FindFirst("http://schemas.xmlsoap.org/ws/2005/05/identity/claims/name")?.Value;
-        if (string.IsNullOrEmpty(userId))
+        string? userName = httpContextAccessor.HttpContext!.User.FindFirst(ClaimTypes.Name)?.Value;
+        if (string.IsNullOrEmpty(userName))
         {
-            userId = httpContextAccessor.HttpContext!.User.FindFirst("http://schemas.xmlsoap.org/ws/2005/05/identity/claims/nameidentifier")?.Value;
+            userName = httpContextAccessor.HttpContext!.User.FindFirst(ClaimTypes.NameIdentifier)?.Value;
         }
         
-        return userId;
+        return userName;
     }
 }

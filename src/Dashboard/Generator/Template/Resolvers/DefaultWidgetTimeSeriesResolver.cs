@@ -25,9 +25,8 @@ namespace Lordetro.Em2s.Application.Web.API.Dashboard.Generator.Template.Resolve
             if (context.Entity == null)
                 return null;
 
-            EntityBase entity = null;
             var entityStore = context.GetService<IEntityStore>();
-            entity = context.Entity;
+            var entity = context.Entity;
 
             var timeSeriesPropertyValue = string.Empty;
             try

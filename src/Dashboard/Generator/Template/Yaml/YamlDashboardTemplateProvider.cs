@@ -35,7 +35,7 @@ internal class YamlDashboardTemplateProvider: YamlTemplateProviderBase<Dashboard
 
     protected override Task<DashboardTemplate?> ToTemplateAsync(IFileInfo fileInfo)
     {
-        return Task.FromResult(fileInfo.ToDashboardTemplate(this.yamlKnownTypes, this.Logger) ?? null);
+        return Task.FromResult(fileInfo.ToDashboardTemplate(this.yamlKnownTypes, this.Logger));
     }
 
     /// <summary>

@@ -18,16 +18,16 @@ internal static class YamlExtensions
             return deserializerBuilder;
         }
 
-        var tagMappingNodeTypeResolver = new Dictionary<TagName, Type>();
+        var tagMappings = new Dictionary<TagName, Type>();
         foreach (var type in types)
         {
-            tagMappingNodeTypeResolver.Add($"!{type.Name}", type);
+            tagMappings.Add($"!{type.Name}", type);
         }
         
         // The existing TagNodeTypeResolver is removed first so that only the one built with these
         // mappings is registered.
         deserializerBuilder.WithoutNodeTypeResolver<TagNodeTypeResolver>();
         return deserializerBuilder
-            .WithNodeTypeResolver(new TagNodeTypeResolver(tagMappingNodeTypeResolver));
+            .WithNodeTypeResolver(new TagNodeTypeResolver(tagMappings));
     }
 }

@@ -10,36 +10,36 @@ namespace Lordetro.Em2s.Application.Web.API.Dashboard.Generator.Template.Resolve
     /// </summary>
     internal class DefaultChartPlotBandGenerationContextEnricher : IChartPlotBandGenerationContextEnricher
     {
-        public ICollection<ChartPlotBandGenerationContext> Enrich(ChartZoneTemplate chartZoneTemplate, IEnumerable<ChartPlotBandGenerationContext> chartSeriesGenerationContexts, int plotBandNextAvailableIndex)
+        public ICollection<ChartPlotBandGenerationContext> Enrich(ChartZoneTemplate chartZoneTemplate, IEnumerable<ChartPlotBandGenerationContext> chartPlotBandGenerationContexts, int plotBandNextAvailableIndex)
         {
-            var enrichedPlotLineGenerationContexts = new List<ChartPlotBandGenerationContext>();
+            var enrichedPlotBandGenerationContexts = new List<ChartPlotBandGenerationContext>();
 
             // The position within this template's contexts; with the next free index it picks a
             // palette slot per band.
-            var chartSeriesCurrentIndexInCurrentContext = 0;
-            foreach (var plotLineGenerationContext in chartSeriesGenerationContexts)
+            var chartPlotBandCurrentIndexInCurrentContext = 0;
+            foreach (var plotBandGenerationContext in chartPlotBandGenerationContexts)
             {
                 // The colour resolver is looked up per context by the template's resolver key,
                 // from that context's own service provider.
-                var plotLineColorResolver = plotLineGenerationContext.ServiceProvider.ResolveDashboardTemplateResolver<IChartPlotBandColorResolver>(chartZoneTemplate.ResolverKey);
+                var plotBandColorResolver = plotBandGenerationContext.ServiceProvider.ResolveDashboardTemplateResolver<IChartPlotBandColorResolver>(chartZoneTemplate.ResolverKey);
 
                 // A fresh context is built from entity, attributes and services, so the colour is
                 // set on a new object and the input context is left unchanged.
-                var enrichedPlotLineGenerationContext = new GenerationContextBuilder<ChartPlotBandGenerationContext>()
-                    .WithEntityInstance(plotLineGenerationContext.Entity)
-                    .WithAttributes(plotLineGenerationContext.Attributes)
-                    .WithServiceProvider(plotLineGenerationContext.ServiceProvider)
+                var enrichedPlotBandGenerationContext = new GenerationContextBuilder<ChartPlotBandGenerationContext>()
+                    .WithEntityInstance(plotBandGenerationContext.Entity)
+                    .WithAttributes(plotBandGenerationContext.Attributes)
+                    .WithServiceProvider(plotBandGenerationContext.ServiceProvider)
                     .Build();
 
-                enrichedPlotLineGenerationContext.SetZoneColor(plotLineColorResolver.Resolve(chartZoneTemplate, enrichedPlotLineGenerationContext, chartSeriesCurrentIndexInCurrentContext, plotBandNextAvailableIndex));
+                enrichedPlotBandGenerationContext.SetZoneColor(plotBandColorResolver.Resolve(chartZoneTemplate, enrichedPlotBandGenerationContext, chartPlotBandCurrentIndexInCurrentContext, plotBandNextAvailableIndex));
 
-                enrichedPlotLineGenerationContexts.Add(enrichedPlotLineGenerationContext);
+                enrichedPlotBandGenerationContexts.Add(enrichedPlotBandGenerationContext);
 
-                chartSeriesCurrentIndexInCurrentContext++;
+                chartPlotBandCurrentIndexInCurrentContext++;
             }
 
             // Empty input gives an empty list.
-            return enrichedPlotLineGenerationContexts;
+            return enrichedPlotBandGenerationContexts;
         }
     }
 }

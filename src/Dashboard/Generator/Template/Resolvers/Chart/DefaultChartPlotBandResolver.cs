@@ -48,13 +48,13 @@ namespace Lordetro.Em2s.Application.Web.API.Dashboard.Generator.Template.Resolve
             {
                 case PlotLineBandTimeSeriesPosition timeSeriesPosition:
                 {
-                    var dataSource = context.ServiceProvider.ResolveDashboardTemplateResolver<IWidgetTimeSeriesResolver>(resolverKey).Resolve(context, timeSeriesPosition.DataSource);
+                    var timeSeries = context.ServiceProvider.ResolveDashboardTemplateResolver<IWidgetTimeSeriesResolver>(resolverKey).Resolve(context, timeSeriesPosition.DataSource);
 
                     // If the time series resolves to nothing, this bound is null rather than an
                     // error.
-                    if (dataSource != null)
+                    if (timeSeries != null)
                     {
-                        return new ScalarTimeSeriesDataSource(dataSource.Id)
+                        return new ScalarTimeSeriesDataSource(timeSeries.Id)
                         {
                             ExtendLastValue = timeSeriesPosition.DataSource.ExtendLatestKnowDataSample
                         };

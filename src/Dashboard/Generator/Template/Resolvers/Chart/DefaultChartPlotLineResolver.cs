@@ -48,13 +48,13 @@ namespace Lordetro.Em2s.Application.Web.API.Dashboard.Generator.Template.Resolve
             {
                 case PlotLineBandTimeSeriesPosition timeSeriesPosition:
                 {
-                    var dataSource = context.ServiceProvider.ResolveDashboardTemplateResolver<IWidgetTimeSeriesResolver>(resolverKey).Resolve(context, timeSeriesPosition.DataSource);
+                    var timeSeries = context.ServiceProvider.ResolveDashboardTemplateResolver<IWidgetTimeSeriesResolver>(resolverKey).Resolve(context, timeSeriesPosition.DataSource);
 
                     // A series that does not resolve leaves the threshold value null instead of
                     // throwing.
-                    if (dataSource != null)
+                    if (timeSeries != null)
                     {
-                        return new ScalarTimeSeriesDataSource(dataSource.Id)
+                        return new ScalarTimeSeriesDataSource(timeSeries.Id)
                         {
                             ExtendLastValue = timeSeriesPosition.DataSource.ExtendLatestKnowDataSample
                         };

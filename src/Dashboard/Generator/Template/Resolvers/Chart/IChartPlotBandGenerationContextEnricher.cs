@@ -12,6 +12,6 @@ internal interface IChartPlotBandGenerationContextEnricher
     /// New plot bands take indexes starting at plotBandNextAvailableIndex, so bands already on the
     /// chart keep theirs.
     /// </summary>
-    ICollection<ChartPlotBandGenerationContext> Enrich(ChartZoneTemplate chartZoneTemplate, IEnumerable<ChartPlotBandGenerationContext> chartSeriesGenerationContexts,
+    ICollection<ChartPlotBandGenerationContext> Enrich(ChartZoneTemplate chartZoneTemplate, IEnumerable<ChartPlotBandGenerationContext> chartPlotBandGenerationContexts,
         int plotBandNextAvailableIndex);
 }
