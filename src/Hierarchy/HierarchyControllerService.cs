@@ -4,7 +4,6 @@ using Lordetro.Em2s.Application.Hierarchy;
 using Lordetro.Em2s.Application.TimeSeries;
 using Lordetro.Em2s.Application.Web.API.Abstractions.Hierarchy;
 using System.Diagnostics.CodeAnalysis;
-using Enumerable = System.Linq.Enumerable;
 
 namespace Lordetro.Em2s.Application.Web.API.Hierarchy
 {
@@ -90,7 +89,7 @@ namespace Lordetro.Em2s.Application.Web.API.Hierarchy
         /// </summary>
         private HierarchyNodeModel[] BuildHierarchyNodeModels(HierarchyLoadMode loadMode, IEnumerable<HierarchyNodeView> nodes, IReadOnlyCollection<HierarchyNodeFilterBase> filters, HierarchyViewContext viewContext, HierarchyNodeTranslationContext translationContext)
         {
-            return Enumerable.Select(nodes, node =>
+            return nodes.Select(node =>
             {
                 var translated = translator.TranslateToModel(node, translationContext, loadMode, (result) =>
                 {
@@ -110,14 +109,14 @@ namespace Lordetro.Em2s.Application.Web.API.Hierarchy
         private static IEnumerable<HierarchyNodeView> CollapseNodesExceptThoseThatLeadToTargetNode(IEnumerable<HierarchyNodeView> nodes, Guid targetNodeId)
         {
             var stack = new Stack<(HierarchyNodeView node, Dictionary<Guid, HierarchyNodeView> pathToNode)>();
-            var targetNodeIds = new HashSet<Guid>();
+            var topLevelNodeIds = new HashSet<Guid>();
 
             foreach (var node in nodes)
             {
                 // Top-level copies are made with null children; the copy is assumed to keep the
                 // original children, since they are walked below.
                 stack.Push((HierarchyNodeView.CreateFrom(node, null), new Dictionary<Guid, HierarchyNodeView>()));
-                targetNodeIds.Add(node.Id);
+                topLevelNodeIds.Add(node.Id);
             }
 
             var mapNodes = new Dictionary<Guid, HierarchyNodeView>();
@@ -151,7 +150,7 @@ namespace Lordetro.Em2s.Application.Web.API.Hierarchy
 
             if (pathToNode == null)
             {
-                return targetNodeIds.Select(id => HierarchyNodeView.CreateFrom(mapNodes[id], Array.Empty<HierarchyNodeView>()));
+                return topLevelNodeIds.Select(id => HierarchyNodeView.CreateFrom(mapNodes[id], Array.Empty<HierarchyNodeView>()));
             }
 
             // Every mapped node outside the path is emptied, including the target itself, since
@@ -171,7 +170,7 @@ namespace Lordetro.Em2s.Application.Web.API.Hierarchy
                 mapNodes[node.Id] = HierarchyNodeView.CreateFrom(node, node.Children.Select(c => mapNodes[c.Id]));
             }
 
-            return targetNodeIds.Select(id => mapNodes[id]);
+            return topLevelNodeIds.Select(id => mapNodes[id]);
         }
 
         /// <summary>

@@ -171,7 +171,7 @@ internal class HierarchySearchService : IHierarchySearchService
                 //Non entity nodes only match by name when no type filter is given
                 if (assetTypes.Length == 0 &&
                     IsMatchingNameCriteria(
-                        (string)node.Name,
+                        node.Name,
                         searchCriteria))
                 {
                     yield return node;

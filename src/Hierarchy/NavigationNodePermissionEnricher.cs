@@ -25,29 +25,29 @@ internal class NavigationNodePermissionEnricher : HierarchyNodeFilter<HierarchyN
             // access tag if the checker grants them so.
             if (await authorizationChecker.CanAccessDashboardAsync(node.Id))
             {
-                context.Tags.Add("DashboardAccess");
+                context.Tags.Add(NavigationNodeTags.DashboardAccess);
             }
 
             if (await authorizationChecker.CanEditDashboardAsync(node.Id))
             {
-                context.Tags.Add("DashboardEdition");
+                context.Tags.Add(NavigationNodeTags.DashboardEdition);
             }
 
             if (await authorizationChecker.CanManageWorkspacePublicViewsAsync(node.Id))
             {
-                context.Tags.Add("ManagePublicViews");
+                context.Tags.Add(NavigationNodeTags.ManagePublicAnalyticViews);
             }
 
             if (await AuthorizationCheckerHelper.CanViewEntityCommentAsync(authorizationChecker, node.Id))
             {
                 // These two tag names differ in style from the dashboard tags above; clients match
                 // on the exact strings, so they must not be renamed.
-                context.Tags.Add("em2s.view.entity-comment");
+                context.Tags.Add(NavigationNodeTags.ViewEntityComment);
             }
 
             if (await AuthorizationCheckerHelper.CanManageEntityCommentAsync(authorizationChecker, node.Id))
             {
-                context.Tags.Add("em2s.manage.entity-comment");
+                context.Tags.Add(NavigationNodeTags.ManageEntityComment);
             }
         });
     }

@@ -39,9 +39,9 @@ public class DataEditDataSamples<TValue>
             // Every comment not later than the sample's time and not yet attached goes to this sample,
             // joined by "; ". Example: comments at 10:00 and 10:05 with samples at 10:10 and 10:20
             // both go to the first sample.
-            while (commentsList.Count > 0 && commentsList[0].Item1 <= dataSample.Time)
+            while (commentsList.Count > 0 && commentsList[0].Time <= dataSample.Time)
             {
-                comment = DisplayDataSampleComments.From(comment == null ? commentsList[0].Item2 : comment.Message + "; " + commentsList[0].Item2);
+                comment = DisplayDataSampleComments.From(comment == null ? commentsList[0].Message : comment.Message + "; " + commentsList[0].Message);
                 commentsList.RemoveAt(0);
             }
 

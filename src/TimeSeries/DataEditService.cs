@@ -110,20 +110,20 @@ public class DataEditService : IDataEditService
 
         var dataList = new List<(DataEditDataSample<double?>[] DataEditDataSamples, DateTime? LockDataSample, TimeSeriesBase<double> TimeSeries, TimeSeriesDataContainer TimeSeriesDataContainer)>();
 
-        foreach (var data1 in data)
+        foreach (var editedData in data)
         {
-            var handler = this.dataEditHandlerProvider.GetDataEditHandler(data1.DataSource);
+            var handler = this.dataEditHandlerProvider.GetDataEditHandler(editedData.DataSource);
             // Data sources that are not editable are skipped without error.
-            if (!await handler.IsEditableAsync(data1.DataSource))
+            if (!await handler.IsEditableAsync(editedData.DataSource))
             {
                 continue;
             }
-            var timeSeries = await handler.GetTimeSeriesAsync(data1.DataSource);
-            var timeSeriesDataContainer = await handler.GetTimeSeriesDataContainer(data1.DataSource);
+            var timeSeries = await handler.GetTimeSeriesAsync(editedData.DataSource);
+            var timeSeriesDataContainer = await handler.GetTimeSeriesDataContainer(editedData.DataSource);
 
             if (timeSeries is not null)
             {
-                dataList.Add((data1.Data, data1.LockDate, timeSeries, timeSeriesDataContainer));
+                dataList.Add((editedData.Data, editedData.LockDate, timeSeries, timeSeriesDataContainer));
             }
         }
 
@@ -206,8 +206,8 @@ public class DataEditService : IDataEditService
 
                 var dataSamples = new List<DataSampleBuilder<double>>();
                 var dataSamplesWithStatus = new List<DataSampleBuilder<double>>();
-                var deletedDataSamplesCommentByMessage = new Dictionary<string, List<DateTime>>();
-                var updatedDataSamplesCommentByMessage = new Dictionary<int, List<DateTime>>();
+                var addedDataSamplesCommentByMessage = new Dictionary<string, List<DateTime>>();
+                var updatedDataSamplesCommentById = new Dictionary<int, List<DateTime>>();
 
                 foreach (var ds in dataEditDataSamples)
                 {
@@ -308,9 +308,9 @@ public class DataEditService : IDataEditService
                     {
                         if (ds.Comment?.Message != comment.Message)
                         {
-                            if (!updatedDataSamplesCommentByMessage.TryGetValue(comment.Id, out var datetimes))
+                            if (!updatedDataSamplesCommentById.TryGetValue(comment.Id, out var datetimes))
                             {
-                                updatedDataSamplesCommentByMessage[comment.Id] = datetimes = new List<DateTime>();
+                                updatedDataSamplesCommentById[comment.Id] = datetimes = new List<DateTime>();
                             }
 
                             datetimes.Add(timeUtc);
@@ -323,9 +323,9 @@ public class DataEditService : IDataEditService
                     {
                         if (ds.Comment.Message != comment?.Message)
                         {
-                            if (!deletedDataSamplesCommentByMessage.TryGetValue(ds.Comment.Message, out var datetimes))
+                            if (!addedDataSamplesCommentByMessage.TryGetValue(ds.Comment.Message, out var datetimes))
                             {
-                                deletedDataSamplesCommentByMessage[ds.Comment.Message] = datetimes = new List<DateTime>();
+                                addedDataSamplesCommentByMessage[ds.Comment.Message] = datetimes = new List<DateTime>();
                             }
 
                             datetimes.Add(timeUtc);
@@ -338,7 +338,7 @@ public class DataEditService : IDataEditService
                 savedDataSamples = await timeSeries.SaveDataSamplesAsync(addInDatabase);
 
                 //Update comment with different text
-                foreach (var e in updatedDataSamplesCommentByMessage)
+                foreach (var e in updatedDataSamplesCommentById)
                 {
                     // Runs before the additions so a time whose text changed loses its old comment
                     // before it gets the new one.
@@ -348,7 +348,7 @@ public class DataEditService : IDataEditService
                 }
 
                 //Added new comments
-                foreach (var kp in deletedDataSamplesCommentByMessage)
+                foreach (var kp in addedDataSamplesCommentByMessage)
                 {
                     var creation = new DataSamplesCommentCreation(DefaultCommentType, kp.Key, kp.Value);
                     await this.dataSamplesCommentManager.AddAsync(tsdc, timeSeries, creation);
@@ -359,8 +359,8 @@ public class DataEditService : IDataEditService
                 {
                     // The interval starts and ends at the same instant, so only the User status
                     // records of that one sample are deleted.
-                    var dataSampleTime = DataSampleStatusRecordsDeletionCriteria.CreateUserStatusCriteria(new FiniteIntervalTime(ds.Time, ds.Time));
-                    await timeSeries.DeleteDataSamplesStatusRecordsAsync(dataSampleTime, new TimeSeriesDataSamplesStatusRecordsDeletionOptions(), tsdc);
+                    var deletionCriteria = DataSampleStatusRecordsDeletionCriteria.CreateUserStatusCriteria(new FiniteIntervalTime(ds.Time, ds.Time));
+                    await timeSeries.DeleteDataSamplesStatusRecordsAsync(deletionCriteria, new TimeSeriesDataSamplesStatusRecordsDeletionOptions(), tsdc);
                 }
 
                 // Compute series, horizon detection

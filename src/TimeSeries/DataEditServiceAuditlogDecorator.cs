@@ -42,26 +42,26 @@ internal class DataEditServiceAuditlogDecorator : IDataEditService
         var validatedTimeSeriesGuids = new List<Guid>();
         int manualEnterSampleCount = 0;
         int validatedDataSampleCount = 0;
-        foreach (var sample in data.Where(d => d.Data != null))
+        foreach (var entry in data.Where(d => d.Data != null))
         {
             // A series counts as manually entered when any of its samples is flagged as user
             // input.
-            var manualSamplesCount = sample.Data.Count(x => x.IsUserInput);
+            var manualSamplesCount = entry.Data.Count(x => x.IsUserInput);
             if (manualSamplesCount > 0)
             {
                 // The same series may be added twice if it appears in several entries; the log
                 // counts and lists the distinct ids.
-                manualSaveTimeSerieGuids.Add(sample.DataSource.TimeSeriesId);
+                manualSaveTimeSerieGuids.Add(entry.DataSource.TimeSeriesId);
                 manualEnterSampleCount += manualSamplesCount;
             }
 
-            var validatedSamples = sample.Data.Count(x => x.ValidityStatus == DataSampleValidityStatus.Validated || x.ValidityStatus == DataSampleValidityStatus.ValidPresumed || x.ValidityStatus == DataSampleValidityStatus.ValidConfirmed);
+            var validatedSamples = entry.Data.Count(x => x.ValidityStatus == DataSampleValidityStatus.Validated || x.ValidityStatus == DataSampleValidityStatus.ValidPresumed || x.ValidityStatus == DataSampleValidityStatus.ValidConfirmed);
             if (validatedSamples > 0)
             {
                 // Every entry contributes its count; a series is listed once.
-                if (!validatedTimeSeriesGuids.Contains(sample.DataSource.TimeSeriesId))
+                if (!validatedTimeSeriesGuids.Contains(entry.DataSource.TimeSeriesId))
                 {
-                    validatedTimeSeriesGuids.Add(sample.DataSource.TimeSeriesId);
+                    validatedTimeSeriesGuids.Add(entry.DataSource.TimeSeriesId);
                 }
 
                 validatedDataSampleCount += validatedSamples;

@@ -93,7 +93,7 @@ namespace Lordetro.Em2s.Application.Web.API.TimeSeries
                 .Where(r => r != null)
                 .ToArray();
 
-            dataSamples.ForEach(d => d.Data.ForEach(ds => ds.WithValidityStatus(ds2 => ValidityStatusHelper.GetValidityStatus(ds2))));
+            dataSamples.ForEach(d => d.Data.ForEach(ds => ds.WithValidityStatus(sample => ValidityStatusHelper.GetValidityStatus(sample))));
 
             return dataSamples;
         }
@@ -156,7 +156,7 @@ namespace Lordetro.Em2s.Application.Web.API.TimeSeries
             {
                 foreach (DisplayFormatedDataSample<double> d in t.Data)
                 {
-                    columns[d.FormatedData.Time][columnIndex] = d.WithValidityStatus(ds2 => ValidityStatusHelper.GetValidityStatus(ds2));
+                    columns[d.FormatedData.Time][columnIndex] = d.WithValidityStatus(sample => ValidityStatusHelper.GetValidityStatus(sample));
                 }
 
                 columnIndex++;
@@ -171,14 +171,12 @@ namespace Lordetro.Em2s.Application.Web.API.TimeSeries
                 .Select(g => new PagingDoubleDataSampleRow(g.Key, g.Value))
                 .ToArray();
 
-            var result = new PagingDoubleDataSampleResult
+            return new PagingDoubleDataSampleResult
             {
                 TimeSeries = results.Select(r => r.TimeSeriesInformation).ToArray(),
                 TotalElements = columns.Count,
                 Rows = rows
             };
-
-            return result;
         }
 
         public async Task<FileStreamResult> DownloadScalarDoubleDataSamplesAsync(
@@ -234,12 +232,10 @@ namespace Lordetro.Em2s.Application.Web.API.TimeSeries
             // rather than from the end.
             stream.Seek(0, SeekOrigin.Begin);
             const string ContentType = "application/octet-stream";
-            var result = new FileStreamResult(stream, ContentType)
+            return new FileStreamResult(stream, ContentType)
             {
                 FileDownloadName = fileNameBase + "." + extension,
             };
-
-            return result;
         }
 
         public Task<DataSource[]> GetDataSourcesNotUnderHierarchyNodeAsync(
@@ -334,9 +330,9 @@ namespace Lordetro.Em2s.Application.Web.API.TimeSeries
                 {
                     SetDoubleValue(cell, cellStyle, doubleResult, validity);
                 }
-                else if (value is double doubleResult2)
+                else if (value is double doubleValue)
                 {
-                    SetDoubleValue(cell, cellStyle, doubleResult2, validity);
+                    SetDoubleValue(cell, cellStyle, doubleValue, validity);
                 }
                 else
                 {
@@ -463,7 +459,7 @@ namespace Lordetro.Em2s.Application.Web.API.TimeSeries
 
             // The validity status is applied to the sample before any comment is attached.
             DoubleDataSampleResult result = DoubleDataSampleResult.FromInstant(data);
-            result.Data?.WithValidityStatus(ds2 => ValidityStatusHelper.GetValidityStatus(ds2));
+            result.Data?.WithValidityStatus(sample => ValidityStatusHelper.GetValidityStatus(sample));
             DataSamplesComments comments = data.Comments;
             if ((comments?.Times?.Count ?? 0) == 0)
             {
