@@ -144,12 +144,12 @@ namespace Lordetro.Em2s.Application.Web.API.Dat
                 }
                 finally
                 {
-                    ((IDisposable)computeDispatcher)?.Dispose();
+                    computeDispatcher?.Dispose();
                 }
 
                 // Publishing happens only after the session is disposed, and it waits for
                 // handlers, so the next slice starts after listeners finish.
-                await this.PublishAcquisitionStepCompletedEventAsync(timeSeriesComputeIntervals, computationResults, options.CancellationToken);
+                await this.PublishComputeStepCompletedEventAsync(timeSeriesComputeIntervals, computationResults, options.CancellationToken);
 
                 this.logger.LogInformation(TimeSeriesDataAdministrationResources.ComputeTimeSeriesStepEnd, $"{currentStep + 1}/{groups.Count}", timeSeriesIntervals.Min(t => t.StartTime), timeSeriesIntervals.Max(t => t.EndTime), stepWatch.Elapsed.TotalSeconds);
             }
@@ -159,7 +159,7 @@ namespace Lordetro.Em2s.Application.Web.API.Dat
             return true;
         }
 
-        private async Task PublishAcquisitionStepCompletedEventAsync(IReadOnlyList<TimeSeriesComputeInterval> timeSeriesComputeIntervals, ComputeResults[] computationResults, CancellationToken cancellationToken)
+        private async Task PublishComputeStepCompletedEventAsync(IReadOnlyList<TimeSeriesComputeInterval> timeSeriesComputeIntervals, ComputeResults[] computationResults, CancellationToken cancellationToken)
         {
             IInternalEventBus bus = this.executionContext.GetService<IInternalEventBus>();
 

@@ -7,6 +7,7 @@ using FendaVia.Em2s.TimeSeries;
 using Lordetro.Em2s.Application.Authorization;
 using Lordetro.Em2s.Application.Hierarchy;
 using Lordetro.Em2s.Application.Web.API.Dashboard;
+using Lordetro.Em2s.Application.Web.API.Tasks;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -259,15 +260,15 @@ namespace Lordetro.Em2s.Application.Web.API.Dat
             var queryCompute = BuildActionQuery(query, timeSeriesToCompute);
             // A subset that is empty passes the permission check (0 == 0) and then returns with no
             // task, so a selection of only one kind yields a single task.
-            var compute = await ComputeAsync(queryCompute);
+            var computeResult = await ComputeAsync(queryCompute);
 
-            if (!compute.IsAuthorized)
+            if (!computeResult.IsAuthorized)
             {
                 result.IsAuthorized = false;
                 return result;
             }
 
-            taskInstanceStates.AddRange(compute.TaskInstanceStates);
+            taskInstanceStates.AddRange(computeResult.TaskInstanceStates);
 
             result.TaskInstanceStates = taskInstanceStates;
 
@@ -341,7 +342,7 @@ namespace Lordetro.Em2s.Application.Web.API.Dat
         /// </summary>
         private Task<ITaskInstance> CreateTask(LocalizableString name, ITaskWorkflow workflow, ManualTaskOptions manualTaskOptions)
         {
-            manualTaskOptions.AddMetadataAttribute("RequestDate", DateTime.UtcNow);
+            manualTaskOptions.AddMetadataAttribute(TaskAttribute.RequestDateKey, DateTime.UtcNow);
             var taskInstance = scheduler.Run(executionContext, name, context => { return workflow; }, manualTaskOptions);
             return Task.FromResult(taskInstance);
         }
@@ -461,14 +462,14 @@ namespace Lordetro.Em2s.Application.Web.API.Dat
             var manualTaskOptions = new ManualTaskOptions(allowParallelExecution: true);
             // Only the requesting node id is stored under "EntityIdsKey", not the ids of the
             // series in the task.
-            manualTaskOptions.AddMetadataAttribute("EntityIdsKey", LocalizableString.FromResource(typeof(TimeSeriesDataAdministrationResourcesUI), "EntityIdsKey"), new List<Guid>() { nodeId });
-            manualTaskOptions.AddMetadataAttribute("RequestEntityNode", LocalizableString.FromResource(typeof(TimeSeriesDataAdministrationResourcesUI), "RequestEntityNode"), nodeName);
-            manualTaskOptions.AddMetadataAttribute("TaskName", LocalizableString.FromResource(typeof(TimeSeriesDataAdministrationResourcesUI), "TaskName"), action);
-            manualTaskOptions.AddMetadataAttribute("PeriodStartTime", LocalizableString.FromResource(typeof(TimeSeriesDataAdministrationResourcesUI), "PeriodStartTime"), periodStartTime);
-            manualTaskOptions.AddMetadataAttribute("PeriodEndTime", LocalizableString.FromResource(typeof(TimeSeriesDataAdministrationResourcesUI), "PeriodEndTime"), periodEndTime);
-            manualTaskOptions.AddMetadataAttribute("TimeSeriesCount", LocalizableString.FromResource(typeof(TimeSeriesDataAdministrationResourcesUI), "TimeSeriesCount"), timeSeriesCount);
-            manualTaskOptions.AddMetadataAttribute("DeleteAllDataSamples", LocalizableString.FromResource(typeof(TimeSeriesDataAdministrationResourcesUI), "DeleteAllDataSamples"), deleteAllDataSamples);
-            manualTaskOptions.AddMetadataAttribute("Launcher", LocalizableString.FromResource(typeof(TimeSeriesDataAdministrationResourcesUI), "Launcher"), httpContextAccessor.GetUserName());
+            manualTaskOptions.AddMetadataAttribute(TaskAttribute.EntityIdsKey, LocalizableString.FromResource(typeof(TimeSeriesDataAdministrationResourcesUI), "EntityIdsKey"), new List<Guid>() { nodeId });
+            manualTaskOptions.AddMetadataAttribute(TaskAttribute.RequestEntityNodeKey, LocalizableString.FromResource(typeof(TimeSeriesDataAdministrationResourcesUI), "RequestEntityNode"), nodeName);
+            manualTaskOptions.AddMetadataAttribute(TaskAttribute.TaskNameKey, LocalizableString.FromResource(typeof(TimeSeriesDataAdministrationResourcesUI), "TaskName"), action);
+            manualTaskOptions.AddMetadataAttribute(TaskAttribute.PeriodStartTimeKey, LocalizableString.FromResource(typeof(TimeSeriesDataAdministrationResourcesUI), "PeriodStartTime"), periodStartTime);
+            manualTaskOptions.AddMetadataAttribute(TaskAttribute.PeriodEndTimeKey, LocalizableString.FromResource(typeof(TimeSeriesDataAdministrationResourcesUI), "PeriodEndTime"), periodEndTime);
+            manualTaskOptions.AddMetadataAttribute(TaskAttribute.TimeSeriesCountKey, LocalizableString.FromResource(typeof(TimeSeriesDataAdministrationResourcesUI), "TimeSeriesCount"), timeSeriesCount);
+            manualTaskOptions.AddMetadataAttribute(TaskAttribute.DeleteAllDataSamplesKey, LocalizableString.FromResource(typeof(TimeSeriesDataAdministrationResourcesUI), "DeleteAllDataSamples"), deleteAllDataSamples);
+            manualTaskOptions.AddMetadataAttribute(TaskAttribute.Launcher, LocalizableString.FromResource(typeof(TimeSeriesDataAdministrationResourcesUI), "Launcher"), httpContextAccessor.GetUserName());
 
             return manualTaskOptions;
         }

@@ -42,15 +42,15 @@ internal class TimeSeriesDataAdministrationServiceAuditLogDecorator : ITimeSerie
     }
 
     public async Task<TimeSeriesDataAdministrationResult> AcquireAsync(ActionQuery query) {
-        TimeSeriesDataAdministrationResult computedData =
+        TimeSeriesDataAdministrationResult acquiredData =
             await timeSeriesDataAdministrationServiceImplementation.AcquireAsync(query);
 
-        if (computedData.TaskInstanceStates.Any()) {
+        if (acquiredData.TaskInstanceStates.Any()) {
             IEnumerable<string> entitiesIds = query.Entities.Select(x => x.ToString()).Distinct();
             await auditLogService.LogForCurrentUserAsync(DataAdministrationAuditLogDefinitions.DataReacquisitionAndRecomputationAction, entitiesIds.Count(), query.StartTime, query.EndTime, string.Join(", ", entitiesIds));
         }
 
-        return computedData;
+        return acquiredData;
     }
 
     public async Task<TimeSeriesDataAdministrationResult> AcquireAndComputeAsync(ActionQuery query) {

@@ -144,7 +144,7 @@ internal class TaskEventHubGateway : IInternalEventHandler<ITaskCreated>,
 
         // Non-administrators see an event only when its metadata lists entity ids; without that
         // key, or with another value type, it is hidden.
-        if (task.Metadata.TryGetValue("EntityIdsKey", out var metadataValue) 
+        if (task.Metadata.TryGetValue(TaskAttribute.EntityIdsKey, out var metadataValue) 
             && metadataValue?.Value is IReadOnlyCollection<Guid> entityIds)
         {
             foreach (Guid entityId in entityIds)

@@ -43,7 +43,7 @@ internal static class TaskInstanceExtensions
                 case nameof(TaskInstanceDto.RequestDate):
                     taskInstance.RequestDate = taskMetaDataAttribute?.Value as DateTime?;
                     break;
-                case "TaskName":
+                case TaskAttribute.TaskNameKey:
                     // A missing or non-string value keeps the name passed in, so a stored name is
                     // only replaced by a real string.
                     taskName = taskMetaDataAttribute?.Value as string ?? taskName;

@@ -45,12 +45,12 @@ internal class TaskService : ITaskService
         // ends before now may drop them in the filter below.
         var taskDefinitionsInstances = CreateTaskInstanceClients(scheduler.FindTasks(new TaskCriteria()), timeService.GetCurrentUtcTime(), timeService.TimeZone, taskHistoryIds);
 
-        var taskDefinitions = taskInstanceClients.Concat(taskDefinitionsInstances)
+        var taskInstances = taskInstanceClients.Concat(taskDefinitionsInstances)
             .Where(t => startTime <= t.StartTime && (t.EndTime == null || t.EndTime.Value <= endTime))
             .OrderBy(t => t.StartTime)
             .ToArray();
 
-        return await FilterTasksDefinitionsByUserHierarchy(taskDefinitions);
+        return await FilterTaskInstancesByUserHierarchy(taskInstances);
     }
 
     private static TaskInstanceDto ToTaskInstanceClient(TaskHistory taskHistory,
@@ -128,24 +128,24 @@ internal class TaskService : ITaskService
         return result;
     }
 
-    private async Task<IReadOnlyCollection<TaskInstanceDto>> FilterTasksDefinitionsByUserHierarchy(IReadOnlyCollection<TaskInstanceDto> taskDefinitions)
+    private async Task<IReadOnlyCollection<TaskInstanceDto>> FilterTaskInstancesByUserHierarchy(IReadOnlyCollection<TaskInstanceDto> taskInstances)
     {
         // Admin already have all perms
         if (await authorizationChecker.IsCurrentUserAdmin())
         {
-            return taskDefinitions;
+            return taskInstances;
         }
 
         List<TaskInstanceDto> result = new();
-        foreach (var taskDefinition in taskDefinitions)
+        foreach (var taskInstance in taskInstances)
         {
             // For non-administrators, a run with no entity ids attribute is hidden, so only runs
             // tied to sites are ever shown to them.
-            if (taskDefinition.TaskAttributes?.TryGetValue("EntityIdsKey", out var taskInstanceClient) == true)
+            if (taskInstance.TaskAttributes?.TryGetValue(TaskAttribute.EntityIdsKey, out var entityIdsAttribute) == true)
             {
                 // Every part must parse as a Guid or the whole request fails; the separator is the
                 // one used when the ids were joined.
-                var hierarchyNodeIds = ((string)taskInstanceClient.Value).Split(TaskInstanceExtensions.EntityIdsSeparator)
+                var hierarchyNodeIds = ((string)entityIdsAttribute.Value).Split(TaskInstanceExtensions.EntityIdsSeparator)
                     .Select(Guid.Parse)
                     .ToArray();
 
@@ -166,7 +166,7 @@ internal class TaskService : ITaskService
 
                     if (authorized)
                     {
-                        result.Add(taskDefinition);
+                        result.Add(taskInstance);
                     }
                 }
             }

@@ -26,7 +26,7 @@ namespace Lordetro.Em2s.Application.Web.API.Tasks
             context.Services.AddTransient<ITaskService, TaskService>();
             context.Services
                 .Configure<TasksHistoryOptions>(
-                    context.Configuration.GetSection("Em2s:TasksHistoryOptions"));
+                    context.Configuration.GetSection(TasksHistoryOptions.Key));
 
             context
                 .Features
