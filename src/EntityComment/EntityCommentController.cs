@@ -80,7 +80,7 @@ namespace Lordetro.Em2s.Application.Web.API.EntityComment
         /// Returns an ActionResult containing the created entity comment.
         /// </returns>
         [HttpPost]
-        public async Task<ActionResult<EntityCommentDto>> CreateEntityCommentAsync([FromBody] BasicEntityCommentDto comment, [FromQuery] string? hierarchyName = null, [FromHeader(Name = "em2s.hub.connection.id")] string? hubConnectionId = null, CancellationToken cancellationToken = default)
+        public async Task<ActionResult<EntityCommentDto>> CreateEntityCommentAsync([FromBody] BasicEntityCommentDto comment, [FromQuery] string? hierarchyName = null, [FromHeader(Name = EntityCommentHub.ConnectionIdHeaderName)] string? hubConnectionId = null, CancellationToken cancellationToken = default)
         {
             // A missing query value falls back to the navigation hierarchy, so omitting it always
             // targets that hierarchy rather than failing.
@@ -118,7 +118,7 @@ namespace Lordetro.Em2s.Application.Web.API.EntityComment
         /// Returns an ActionResult containing the updated entity comment.
         /// </returns>
         [HttpPut]
-        public async Task<ActionResult<EntityCommentDto>> UpdateEntityCommentAsync([FromBody] BasicEntityCommentDto comment, [FromQuery] string? hierarchyName = null, [FromHeader(Name = "em2s.hub.connection.id")] string? hubConnectionId = null, CancellationToken cancellationToken = default)
+        public async Task<ActionResult<EntityCommentDto>> UpdateEntityCommentAsync([FromBody] BasicEntityCommentDto comment, [FromQuery] string? hierarchyName = null, [FromHeader(Name = EntityCommentHub.ConnectionIdHeaderName)] string? hubConnectionId = null, CancellationToken cancellationToken = default)
         {
             // Same default as create; after this line hierarchyName is non-null, which the
             // null-forgiving operator below relies on.
@@ -158,7 +158,7 @@ namespace Lordetro.Em2s.Application.Web.API.EntityComment
         /// Returns an ActionResult containing the deleted entity comment.
         /// </returns>
         [HttpDelete("{commentId:guid}")]
-        public async Task<ActionResult<UltraLightEntityCommentDto>> DeleteCommentAsync(Guid commentId, [FromQuery] string? hierarchyName = null, [FromHeader(Name = "em2s.hub.connection.id")] string? hubConnectionId = null, CancellationToken cancellationToken = default)
+        public async Task<ActionResult<UltraLightEntityCommentDto>> DeleteCommentAsync(Guid commentId, [FromQuery] string? hierarchyName = null, [FromHeader(Name = EntityCommentHub.ConnectionIdHeaderName)] string? hubConnectionId = null, CancellationToken cancellationToken = default)
         {
             hierarchyName ??= DefaultHierarchyDefinitions.NavigationHierarchy;
 
@@ -197,7 +197,7 @@ namespace Lordetro.Em2s.Application.Web.API.EntityComment
         /// Returns an ActionResult containing all deleted entity comments.
         /// </returns>
         [HttpDelete]
-        public async Task<ActionResult<IReadOnlyCollection<UltraLightEntityCommentDto>>> DeleteAllCommentsAsync([FromBody] EntityCommentCriteriaDto criteria, [FromHeader(Name = "em2s.hub.connection.id")] string? hubConnectionId = null, CancellationToken cancellationToken = default)
+        public async Task<ActionResult<IReadOnlyCollection<UltraLightEntityCommentDto>>> DeleteAllCommentsAsync([FromBody] EntityCommentCriteriaDto criteria, [FromHeader(Name = EntityCommentHub.ConnectionIdHeaderName)] string? hubConnectionId = null, CancellationToken cancellationToken = default)
         {
             // Unlike the single-item actions, this one catches neither NotFoundException nor
             // UnauthorizedAccessException, and it takes no hierarchy name; an empty match gives an

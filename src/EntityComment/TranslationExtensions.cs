@@ -1,7 +1,7 @@
 using EntityCommentFilterModel = Lordetro.Em2s.Application.EntityComment.EntityCommentFilterModel;
 using EntityCommentModel = Lordetro.Em2s.Application.EntityComment.EntityCommentModel;
 
-using EntityCommentFilterValues = Lordetro.Em2s.Application.EntityComment.EntityCommentFilterValuesModel;
+using EntityCommentFilterValuesModel = Lordetro.Em2s.Application.EntityComment.EntityCommentFilterValuesModel;
 
 using EntityCommentsResultModel = Lordetro.Em2s.Application.EntityComment.EntityCommentsResultModel;
 using EntityCommentCriteriaModel = Lordetro.Em2s.Application.EntityComment.EntityCommentCriteriaModel;
@@ -122,7 +122,7 @@ public static class TranslationExtensions
     /// <summary>
     /// Null in gives null out, so a result without filter values serializes with a null field.
     /// </summary>
-    private static EntityCommentFilterValuesDto ToDto(this EntityCommentFilterValues values)
+    private static EntityCommentFilterValuesDto ToDto(this EntityCommentFilterValuesModel values)
     {
         if (values != null)
         {

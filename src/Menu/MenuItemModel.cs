@@ -91,7 +91,7 @@ public class MenuItemModel
 		}
 		// The concrete target type chooses the item kind; a missing or unknown target gives a
 		// group.
-		var builder = default(MenuItemBuilder);
+		MenuItemBuilder builder;
 		if (MenuTarget is IframeMenuItemTarget iframeTarget)
 		{
 			builder = MenuItemIframe.Create(title, context, cat).WithIframeContent(iframeTarget.IframeContent);
@@ -104,9 +104,9 @@ public class MenuItemModel
 		{
 			builder = MenuItemExternalUrl.Create(title, context, cat).WithExternalUrl(externalUrlTarget.ExternalUrl);
 		}
-		else if (MenuTarget is TemplatedDashboardMenuItemTarget tpl)
+		else if (MenuTarget is TemplatedDashboardMenuItemTarget templatedDashboardTarget)
 		{
-			builder = MenuItemTemplatedDashboard.Create(title, context, cat).WithTemplateId(tpl.TemplateId).WithTemplateAttributes(tpl.TemplateAttributes);
+			builder = MenuItemTemplatedDashboard.Create(title, context, cat).WithTemplateId(templatedDashboardTarget.TemplateId).WithTemplateAttributes(templatedDashboardTarget.TemplateAttributes);
 		}
 		else
 		{

@@ -72,21 +72,21 @@ namespace Lordetro.Em2s.Application.Web.API.Menu
             // item would sit under it.
             if (hasWorkspaceAccess || workspaceItems.Count > 0)
             {
-                var label = LocalizableString.FromResource(typeof(MenuResource), nameof(MenuResource.WorkSpace));
+                var workspaceLabel = LocalizableString.FromResource(typeof(MenuResource), nameof(MenuResource.WorkSpace));
                 // With the permission it becomes a router link to "/workspace"; without it, it is
                 // only a non-navigable group holding its children.
                 var workspaceMenuItem = hasWorkspaceAccess
-                    ? ((MenuItemBuilder)MenuItemRouterLink
-                        .Create(label, menuItemContext, MenuCategory.Extension)
-                        .WithRouterLink("/workspace"))
+                    ? MenuItemRouterLink
+                        .Create(workspaceLabel, menuItemContext, MenuCategory.Extension)
+                        .WithRouterLink("/workspace")
                         .WithDeviceTypes(DeviceType.Tablet, DeviceType.Desktop)
                     : MenuItemGroup
-                        .Create(label, menuItemContext, MenuCategory.Extension);
+                        .Create(workspaceLabel, menuItemContext, MenuCategory.Extension);
 
 
                 // Both built-in groups get order 100, so their relative position against extension
                 // items depends on the stable OrderBy keeping insertion order.
-                menuItems.Add((MenuItemBase)workspaceMenuItem
+                menuItems.Add(workspaceMenuItem
                     .WithIconCssClass("aqvz-i aqvz-i--dashboard")
                     .AddChildren(workspaceItems)
                     .WithDeviceTypes(DeviceType.Tablet, DeviceType.Desktop)
@@ -96,14 +96,14 @@ namespace Lordetro.Em2s.Application.Web.API.Menu
 
             // 2. Builtin "System" items
 
-            var label1 = LocalizableString.FromResource(typeof(MenuResource), nameof(MenuResource.System));
+            var systemLabel = LocalizableString.FromResource(typeof(MenuResource), nameof(MenuResource.System));
             var systemItems = filteredItems.Where(p => p.Category == MenuCategory.System).ToArray();
             // The System group is added only when it would have children, so an empty group never
             // shows.
             if (systemItems.Length != 0)
             {
-                menuItems.Add((MenuItemBase)MenuItemGroup
-                    .Create(label1, menuItemContext, MenuCategory.Extension)
+                menuItems.Add(MenuItemGroup
+                    .Create(systemLabel, menuItemContext, MenuCategory.Extension)
                     .WithIconCssClass("aqvz-i aqvz-i--cog")
                     .AddChildren(systemItems)
                     .WithOrder(100)
@@ -139,24 +139,24 @@ namespace Lordetro.Em2s.Application.Web.API.Menu
 
             // 2. Add children to their parent
             // Group element by parent IDs
-            foreach (var secondLevelmenuItem in menuItems
+            foreach (var secondLevelMenuItems in menuItems
                 .Where(m => m.ParentId != null)
                 .GroupBy(p => p.ParentId))
             {
                 // 3. Retrieve related first level item
-                var firstLevelItem = orderedMenuItems.SingleOrDefault(firstLevel => firstLevel.Id == secondLevelmenuItem.Key);
+                var firstLevelItem = orderedMenuItems.SingleOrDefault(firstLevel => firstLevel.Id == secondLevelMenuItems.Key);
                 // A child whose parent was filtered out or never existed is skipped and left out
                 // of the menu.
                 if (firstLevelItem == null)
                 {
                     // Ignore invalid or not found parent
-                    logger.LogDebug("No parent menuItem found with id '{Id}'", secondLevelmenuItem.Key);
+                    logger.LogDebug("No parent menuItem found with id '{Id}'", secondLevelMenuItems.Key);
                     continue;
                 }
 
                 var hasChildren = false;
 
-                foreach (var menuItem in secondLevelmenuItem)
+                foreach (var menuItem in secondLevelMenuItems)
                 {
                     firstLevelItem.AddChild(menuItem);
                     hasChildren = true;
@@ -213,19 +213,19 @@ namespace Lordetro.Em2s.Application.Web.API.Menu
         {
             // Move up some element if required by configuration, keeping the order
 
-            foreach (var menuItem in menuOrderOptions.Reverse<MenuOrderOptions>())
+            foreach (var menuOrderOption in menuOrderOptions.Reverse<MenuOrderOptions>())
             {
-                var elementRequired = orderedMenuItems.FindIndex(o => o.Id == menuItem.Id);
+                var elementIndex = orderedMenuItems.FindIndex(o => o.Id == menuOrderOption.Id);
                 // Only first-level ids can match; child ids or unknown ids are logged and ignored.
-                if (elementRequired != -1)
+                if (elementIndex != -1)
                 {
-                    var element = orderedMenuItems[elementRequired];
-                    orderedMenuItems.RemoveAt(elementRequired);
+                    var element = orderedMenuItems[elementIndex];
+                    orderedMenuItems.RemoveAt(elementIndex);
                     orderedMenuItems.Insert(0, element); // Ignore ORDER properties
                 }
                 else
                 {
-                    logger.LogWarning("MenuOrderList contains an unknown, or a child ID: {MenuId}", menuItem.Id);
+                    logger.LogWarning("MenuOrderList contains an unknown, or a child ID: {MenuId}", menuOrderOption.Id);
                 }
             }
 

@@ -54,9 +54,9 @@ public class MessageAreaManagementController : ControllerBase
     public async Task<ActionResult<UserMessageAreaNotificationDto>> UpdateAsync([FromBody] UserMessageAreaNotificationDto notification)
     {
         // The service returns null when the repository finds nothing to update, which becomes 404.
-        var dto = await this.service.UpdateAsync(notification.ToNotification());
+        var updatedNotification = await this.service.UpdateAsync(notification.ToNotification());
 
-        if (dto is null)
+        if (updatedNotification is null)
         {
             return NotFound();
         }

@@ -9,18 +9,18 @@ namespace Lordetro.Em2s.Application.Web.API.MessageArea;
 
 internal class MessageAreaManagementService : IMessageAreaManagementService
 {
-    private readonly IMessageAreaNotificationPublisher service;
+    private readonly IMessageAreaNotificationPublisher notificationPublisher;
     private readonly IMessageAreaManagementRepository repository;
     private readonly IAuditLogService auditLogService;
     private readonly ITimeService timeService;
 
     public MessageAreaManagementService(
-        IMessageAreaNotificationPublisher service,
+        IMessageAreaNotificationPublisher notificationPublisher,
         IMessageAreaManagementRepository repository,
         IAuditLogService auditLogService,
         ITimeService timeService)
     {
-        this.service = service;
+        this.notificationPublisher = notificationPublisher;
         this.repository = repository;
         this.timeService = timeService;
         this.auditLogService = auditLogService;
@@ -34,7 +34,7 @@ internal class MessageAreaManagementService : IMessageAreaManagementService
         // is stored and audited but not pushed.
         if (timeService.GetCurrentUtcTime() <= newNotification.EndDate)
         {
-            await this.service.NotifyAsync(newNotification, CancellationToken.None);
+            await this.notificationPublisher.NotifyAsync(newNotification, CancellationToken.None);
         }
 
         // Audit happens after storing and broadcasting, with the message text as the detail.
@@ -61,7 +61,7 @@ internal class MessageAreaManagementService : IMessageAreaManagementService
             // ended; the start date is the earliest value so it never follows the end date and
             // passes the factory check.
             var endedNotification = UserMessageAreaNotification.Create(notification.Id, notification.Message, notification.Severity, DateTime.MinValue.ToUniversalTime(), timeService.GetCurrentUtcTime());
-            await this.service.NotifyAsync(endedNotification, CancellationToken.None);
+            await this.notificationPublisher.NotifyAsync(endedNotification, CancellationToken.None);
             await auditLogService.LogForCurrentUserAsync(MessageAreaAuditLogDefinitions.MessageAreaDeleted(endedNotification.Severity), endedNotification.Message);
         }
 
@@ -82,7 +82,7 @@ internal class MessageAreaManagementService : IMessageAreaManagementService
         }
 
         // Updates are always broadcast, even when the new end date is already past.
-        await this.service.NotifyAsync(updatedNotification, CancellationToken.None);
+        await this.notificationPublisher.NotifyAsync(updatedNotification, CancellationToken.None);
         await auditLogService.LogForCurrentUserAsync(MessageAreaAuditLogDefinitions.MessageAreaUpdated(updatedNotification.Severity), updatedNotification.Message);
 
         return updatedNotification;

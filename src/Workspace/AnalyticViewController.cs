@@ -58,10 +58,10 @@ namespace Lordetro.Em2s.Application.Web.API.Workspace
             
             // The public-views-edition right is checked on the view's own node. It only matters
             // when the view is public, because private views are gated by ownership alone.
-            bool cpve = await authorizationChecker.IsGrantedAsync(PlatformHierarchicalPermissions.WorkspacePublicViewsEdition, new SecurableHierarchyNode(view.HierarchyNodeId));
+            bool canEditPublicViews = await authorizationChecker.IsGrantedAsync(PlatformHierarchicalPermissions.WorkspacePublicViewsEdition, new SecurableHierarchyNode(view.HierarchyNodeId));
             // Public view: the caller needs the edition right. Private view: the caller must be
             // the owner. Ownership grants nothing on a public view.
-            if ((view.IsPublic && !cpve) || (!view.IsPublic && view.Owner != identityService.CurrentUserId))
+            if ((view.IsPublic && !canEditPublicViews) || (!view.IsPublic && view.Owner != identityService.CurrentUserId))
                 return this.Forbid();
 
             await analyticViewService.DeleteAsync(id);
@@ -139,8 +139,8 @@ namespace Lordetro.Em2s.Application.Web.API.Workspace
             AnalyticView storedView = await analyticViewService.GetAsync(view.Id);
             // The right is checked on the target node. Making or keeping a view public requires it
             // there.
-            bool cpve = await authorizationChecker.IsGrantedAsync(PlatformHierarchicalPermissions.WorkspacePublicViewsEdition, new SecurableHierarchyNode(view.HierarchyNodeId));
-            if (!cpve && view.IsPublic)
+            bool canEditPublicViews = await authorizationChecker.IsGrantedAsync(PlatformHierarchicalPermissions.WorkspacePublicViewsEdition, new SecurableHierarchyNode(view.HierarchyNodeId));
+            if (!canEditPublicViews && view.IsPublic)
                 return this.Forbid();
 
             // Editing a stored public view also needs the right on its old node. That stops a
@@ -149,10 +149,10 @@ namespace Lordetro.Em2s.Application.Web.API.Workspace
             {
                 // The first result is reused when the node is unchanged, which saves a second
                 // authorization call.
-                cpve = storedView.HierarchyNodeId == view.HierarchyNodeId
-                  ? cpve
+                canEditPublicViews = storedView.HierarchyNodeId == view.HierarchyNodeId
+                  ? canEditPublicViews
                   : await authorizationChecker.IsGrantedAsync(PlatformHierarchicalPermissions.WorkspacePublicViewsEdition, new SecurableHierarchyNode(storedView.HierarchyNodeId));
-                if (!cpve)
+                if (!canEditPublicViews)
                     return this.Forbid();
             }
 
@@ -181,8 +181,8 @@ namespace Lordetro.Em2s.Application.Web.API.Workspace
 
             // These are the same ownership and edition rules as DeleteView, applied to the stored
             // view. The request carries only a name and a description.
-            bool cpve = await authorizationChecker.IsGrantedAsync(PlatformHierarchicalPermissions.WorkspacePublicViewsEdition, new SecurableHierarchyNode(view.HierarchyNodeId));
-            if ((view.IsPublic && !cpve) || (!view.IsPublic && view.Owner != identityService.CurrentUserId))
+            bool canEditPublicViews = await authorizationChecker.IsGrantedAsync(PlatformHierarchicalPermissions.WorkspacePublicViewsEdition, new SecurableHierarchyNode(view.HierarchyNodeId));
+            if ((view.IsPublic && !canEditPublicViews) || (!view.IsPublic && view.Owner != identityService.CurrentUserId))
                 return this.Forbid();
 
             view.Name = viewInfo.Name;

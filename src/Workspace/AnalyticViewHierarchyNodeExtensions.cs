@@ -44,28 +44,28 @@ namespace Lordetro.Em2s.Application.Web.API.Workspace
                 {
                     while (parents.Count > 0)
                     {
-                        AnalyticViewHierarchyNode p = parents.Pop();
+                        AnalyticViewHierarchyNode parent = parents.Pop();
                         if (current.Views.Length > 0 || current.Children.Count > 0)
                             break;
-                        p.Children.Remove(current);
-                        current = p;
+                        parent.Children.Remove(current);
+                        current = parent;
                     }
                 }
                 else
                 {
                     foreach (HierarchyNodeDto child in current.Node.Children)
                     {
-                        var cn = new AnalyticViewHierarchyNode()
+                        var childNode = new AnalyticViewHierarchyNode()
                         {
                             Node = child
                         };
-                        current.Children.Add(cn);
+                        current.Children.Add(childNode);
                         // Reversing before copying keeps the same order, root at the bottom and
                         // nearest ancestor on top, because the Stack constructor pushes in
                         // enumeration order.
-                        var cp = new Stack<AnalyticViewHierarchyNode>(parents.Reverse());
-                        cp.Push(current);
-                        stack.Push((cn, cp));
+                        var childParents = new Stack<AnalyticViewHierarchyNode>(parents.Reverse());
+                        childParents.Push(current);
+                        stack.Push((childNode, childParents));
                     }
                 }
             }

@@ -40,7 +40,7 @@ internal class MapWidgetContentProvider : IMapContentProvider
             return Task.FromResult(new MapContent());
         }
 
-        var mapLayerConfigurations = source.MapWidgetConfiguration.LayersConfiguration as System.Collections.Generic.ICollection<MapWidgetLayerConfigurationBase>;
+        ICollection<MapWidgetLayerConfigurationBase> mapLayerConfigurations = source.MapWidgetConfiguration.LayersConfiguration;
         
         if (query.Filter?.LayerIds?.Count > 0)
         {

@@ -232,9 +232,9 @@ internal class MapWidgetMarkerLayerBuilder : IMapWidgetLayerBuilder
     private TimeSeriesBase<double>? RetrieveTimeSeries(MapWidgetMarkerLayerConfiguration markerLayerConfiguration,
         IObjectBase entity, TypeMetadataBase type, HierarchyNodeView entityNodeView)
     {
-        var timeSeriesTags = markerLayerConfiguration.TimeSeriesTag?.Trim().ToLower();
+        var normalizedTimeSeriesTag = markerLayerConfiguration.TimeSeriesTag?.Trim().ToLower();
 
-        if (string.IsNullOrEmpty(timeSeriesTags))
+        if (string.IsNullOrEmpty(normalizedTimeSeriesTag))
         {
             logger.LogDebug("No time series tag provided for entity {Id}", entity.Id);
             return null;
@@ -242,7 +242,7 @@ internal class MapWidgetMarkerLayerBuilder : IMapWidgetLayerBuilder
 
         TimeSeriesBase<double>? timeSeries;
         var timeSeriesProperty = type.Properties.FirstOrDefault(p =>
-            p.Name.Trim().ToLower() == timeSeriesTags);
+            p.Name.Trim().ToLower() == normalizedTimeSeriesTag);
 
         // When a property matches by name, the child-series search is never tried, even if the
         // property has the wrong type.
@@ -281,7 +281,7 @@ internal class MapWidgetMarkerLayerBuilder : IMapWidgetLayerBuilder
                     if (s.TryGetAttachedProperty<ScalarTimeSeriesTags>(out var propertyMetadata))
                     {
                         var tags = propertyMetadata.Tags;
-                        return tags?.Any(tag => string.Equals(tag.Trim(), timeSeriesTags,
+                        return tags?.Any(tag => string.Equals(tag.Trim(), normalizedTimeSeriesTag,
                             StringComparison.OrdinalIgnoreCase)) == true;
                     }
 
