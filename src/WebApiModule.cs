@@ -80,20 +80,20 @@ public class WebApiModule : ModuleBase
         // Every document is scoped to this module's assembly, so each group of controllers shows
         // up under its own document name.
         context.Features.Infrastructure(options => options.ConfigureOpenApi(openApiOptions => openApiOptions
-            .AddScopedOpenApiDocument<WebApiModule>("em2s.common.v1", "EM2S Application (Common)")
-            .AddScopedOpenApiDocument<WebApiModule>("em2s.dashboard.v1", "EM2S Application (Dashboard)")
-            .AddScopedOpenApiDocument<WebApiModule>("em2s.user-management.v1", "EM2S Application (User Management)")
-            .AddScopedOpenApiDocument<WebApiModule>("em2s.task.v1", "EM2S Application (Tasks)")
-            .AddScopedOpenApiDocument<WebApiModule>("em2s.workspace.v1", "EM2S Application (Workspace)")
-            .AddScopedOpenApiDocument<WebApiModule>("em2s.audit.v1", "EM2S Application (Audit)")
-            .AddScopedOpenApiDocument<WebApiModule>("em2s.map.v1", "EM2S Application (Map)")
-            .AddScopedOpenApiDocument<WebApiModule>("em2s.message-area.v1", "EM2S Application (Message Area)")
-            .AddScopedOpenApiDocument<WebApiModule>("em2s.acquisition.v1", "EM2S Application (Acquisition)")));
+            .AddScopedOpenApiDocument<WebApiModule>(ApiGroupNames.CommonV1, "EM2S Application (Common)")
+            .AddScopedOpenApiDocument<WebApiModule>(ApiGroupNames.DashboardV1, "EM2S Application (Dashboard)")
+            .AddScopedOpenApiDocument<WebApiModule>(ApiGroupNames.UserManagementV1, "EM2S Application (User Management)")
+            .AddScopedOpenApiDocument<WebApiModule>(ApiGroupNames.TaskV1, "EM2S Application (Tasks)")
+            .AddScopedOpenApiDocument<WebApiModule>(ApiGroupNames.WorkspaceV1, "EM2S Application (Workspace)")
+            .AddScopedOpenApiDocument<WebApiModule>(ApiGroupNames.AuditV1, "EM2S Application (Audit)")
+            .AddScopedOpenApiDocument<WebApiModule>(ApiGroupNames.MapV1, "EM2S Application (Map)")
+            .AddScopedOpenApiDocument<WebApiModule>(ApiGroupNames.MessageAreaV1, "EM2S Application (Message Area)")
+            .AddScopedOpenApiDocument<WebApiModule>(ApiGroupNames.AcquisitionV1, "EM2S Application (Acquisition)")));
 
         // The entity comment document is only added when the EntityComment feature is enabled in
         // configuration.
         context.Configuration.IfFeatureIsEnabled("EntityComment", () => context.Features.Infrastructure(options => options.ConfigureOpenApi(openApiOptions =>
-            openApiOptions.AddScopedOpenApiDocument<WebApiModule>("em2s.entity-comment.v1", "EM2S Application (Entity Comment)"))));
+            openApiOptions.AddScopedOpenApiDocument<WebApiModule>(ApiGroupNames.EntityCommentV1, "EM2S Application (Entity Comment)"))));
 
         // Attaches data entry settings to data connectors so the configurator can edit them.
         context.Features.Configurator(options => options.RegisterAttachedProperty<FendaVia.Em2s.DataConnector, Lordetro.Em2s.Application.TimeSeries.DataEntrySettings>());

@@ -10,7 +10,7 @@ namespace Lordetro.Em2s.Application.Web.API.Dashboard;
 
 [Route("api/em2s.platform/[controller]")]
 [ApiController]
-[ApiExplorerSettings(GroupName = "em2s.dashboard.v1")]
+[ApiExplorerSettings(GroupName = ApiGroupNames.DashboardV1)]
 public class DashboardController : ControllerBase {
     private readonly IHubContext<DashboardHub, IDashboardClient> hubContext;
     private readonly IAuthorizationChecker authorizationChecker;

@@ -12,7 +12,7 @@ namespace Lordetro.Em2s.Application.Web.API.Dat
     /// </summary>
     [ApiController]
     [Route("api/em2s.platform/[controller]")]
-    [ApiExplorerSettings(GroupName = "em2s.workspace.v1")]
+    [ApiExplorerSettings(GroupName = ApiGroupNames.WorkspaceV1)]
     public class DataAdministrationController : ControllerBase
     {
         private readonly ITimeSeriesDataAdministrationService timeSeriesDataAdministrationService;

@@ -23,7 +23,7 @@ namespace Lordetro.Em2s.Application.Web.API.EntityComment
     /// <param name="hubContext">The hub context used for SignalR communication.</param>
     [ApiController]
     [Route("api/em2s.platform/[controller]")]
-    [ApiExplorerSettings(GroupName = "em2s.entity-comment.v1")]
+    [ApiExplorerSettings(GroupName = ApiGroupNames.EntityCommentV1)]
     [IsFeatureEnabled("EntityComment")]
     public class EntityCommentController(IEntityCommentService entityCommentService, IHubContext<EntityCommentHub, IEntityCommentHubClient> hubContext) : ControllerBase
     {

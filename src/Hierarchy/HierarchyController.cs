@@ -11,7 +11,7 @@ namespace Lordetro.Em2s.Application.Web.API.Hierarchy;
 /// </summary>
 [ApiController]
 [Route("api/em2s.platform/[controller]")]
-[ApiExplorerSettings(GroupName = "em2s.common.v1")]
+[ApiExplorerSettings(GroupName = ApiGroupNames.CommonV1)]
 public class HierarchyController : ControllerBase
 {
     private readonly IHierarchyControllerService hierarchyControllerService;

@@ -12,7 +12,7 @@ namespace Lordetro.Em2s.Application.Web.API.Map
     /// </summary>
     [Route("api/em2s.platform/[controller]")]
     [ApiController]
-    [ApiExplorerSettings(GroupName = "em2s.map.v1")]
+    [ApiExplorerSettings(GroupName = ApiGroupNames.MapV1)]
     public class MapsController : ControllerBase
     {
         private readonly IMapContentProviderManager mapContentProviderManager;

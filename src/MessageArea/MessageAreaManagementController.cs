@@ -10,7 +10,7 @@ namespace Lordetro.Em2s.Application.Web.API.MessageArea;
 
 [Route("api/em2s.platform/message-area-management")]
 [ApiController]
-[ApiExplorerSettings(GroupName = "em2s.message-area.v1")]
+[ApiExplorerSettings(GroupName = ApiGroupNames.MessageAreaV1)]
 [Grant(platformRoles: PlatformRoles.MessageAreaManager)]
 public class MessageAreaManagementController : ControllerBase
 {

@@ -10,7 +10,7 @@ namespace Lordetro.Em2s.Application.Web.API.Search
     /// </summary>
     [ApiController]
     [Route("api/em2s.platform/[controller]")]
-    [ApiExplorerSettings(GroupName = "em2s.common.v1")]
+    [ApiExplorerSettings(GroupName = ApiGroupNames.CommonV1)]
     public class SearchController
     {
         /// <summary>

@@ -26,11 +26,10 @@ namespace Lordetro.Em2s.Application.Web.API.Settings
         public ApplicationSettingsService(IOptions<WebAppSettings> options, ITimeService timeService, IServiceProvider serviceProvider)
         {
             // With no options bound, defaults are used so the checks below still run.
-            var rawSettings = (options?.Value ?? new WebAppSettings());
+            WebAppSettings cfg = options?.Value ?? new WebAppSettings();
 
             this.serviceProvider = serviceProvider;
 
-            WebAppSettings cfg = rawSettings;
             // Reads the logo file at construction; a missing or unreadable file makes construction
             // throw. The MIME type comes from the file extension and may be null for an unknown
             // one.

@@ -22,7 +22,7 @@ namespace Lordetro.Em2s.Application.Web.API.Settings
     /// </summary>
     [ApiController]
     [Route("api/em2s.platform/[controller]")]
-    [ApiExplorerSettings(GroupName = "em2s.common.v1")]
+    [ApiExplorerSettings(GroupName = ApiGroupNames.CommonV1)]
     [Grant("KnownUser")]
     public class SettingsController : ControllerBase
     {

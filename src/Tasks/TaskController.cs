@@ -8,7 +8,7 @@ namespace Lordetro.Em2s.Application.Web.API.Tasks;
 /// </summary>
 [ApiController]
 [Route("api/em2s.platform/[controller]")]
-[ApiExplorerSettings(GroupName = "em2s.task.v1")]
+[ApiExplorerSettings(GroupName = ApiGroupNames.TaskV1)]
 public class TaskController : ControllerBase
 {
     /// <summary>

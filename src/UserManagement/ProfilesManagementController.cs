@@ -12,7 +12,7 @@ namespace Lordetro.Em2s.Application.Web.API.UserManagement
     /// </summary>
     [ApiController]
     [Route(Constants.ApiRouteBase + "/profiles-management")]
-    [ApiExplorerSettings(GroupName = "em2s.user-management.v1")]
+    [ApiExplorerSettings(GroupName = ApiGroupNames.UserManagementV1)]
     public class ProfilesManagementController : ControllerBase
     {
         private readonly IProfileManagementService profileManagementService;

@@ -8,7 +8,7 @@ namespace Lordetro.Em2s.Application.Web.API.UserManagement;
 
 [ApiController]
 [Route("api/em2s.platform/[controller]")]
-[ApiExplorerSettings(GroupName = "em2s.user-management.v1")]
+[ApiExplorerSettings(GroupName = ApiGroupNames.UserManagementV1)]
 public class UserManagementController : ControllerBase
 {
     private readonly IUserManagementService userManagementService;

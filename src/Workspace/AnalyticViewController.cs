@@ -18,7 +18,7 @@ namespace Lordetro.Em2s.Application.Web.API.Workspace
     /// </summary>
     [ApiController]
     [Route(Constants.ApiRouteBase + "/AnalyticView")]
-    [ApiExplorerSettings(GroupName = "em2s.workspace.v1")]
+    [ApiExplorerSettings(GroupName = ApiGroupNames.WorkspaceV1)]
     public class AnalyticViewController : ControllerBase
     {
         private readonly IAnalyticViewService analyticViewService;

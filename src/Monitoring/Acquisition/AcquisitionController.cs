@@ -11,7 +11,7 @@ namespace Lordetro.Em2s.Application.Web.API.Monitoring.Acquisition;
 
 [ApiController]
 [Route("api/em2s.platform/[controller]")]
-[ApiExplorerSettings(GroupName = "em2s.acquisition.v1")]
+[ApiExplorerSettings(GroupName = ApiGroupNames.AcquisitionV1)]
 [Grant("AcquisitionAccess")]
 public class AcquisitionController : ControllerBase
 {

@@ -37,8 +37,7 @@ namespace Lordetro.Em2s.Application.TimeSeries
         /// </summary>
         protected override Task<bool> IsEditableAsync(ScalarTimeSeriesDataSource dataSource, CancellationToken cancellationToken = default)
         {
-            var isEditable = IsEditable(dataSource);
-            return Task.FromResult(isEditable);
+            return Task.FromResult(IsEditable(dataSource));
         }
 
         /// <summary>
